@@ -1,0 +1,3 @@
+namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Ultimates {
+    public class Flip : Ultimate { }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Browurag : Placoderm
+    {
+    
+    }
+}

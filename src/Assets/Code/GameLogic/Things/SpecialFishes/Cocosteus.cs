@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Cocosteus : Placoderm
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Assets.Code.GameLogic.Things.ControllerSystem;
+using Assets.Code.Things.Foods;
+using UnityEngine;
+
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class MahiMahiBaby : Baby
+    {
+    }
+}

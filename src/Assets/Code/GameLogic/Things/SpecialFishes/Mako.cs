@@ -1,0 +1,5 @@
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+  public class Mako : Shark
+  {}
+}

@@ -1,0 +1,23 @@
+using UnityEngine.Networking;
+namespace Assets.Code.GameLogic.Things.SpecialFishes
+{
+    public class Zander : Pike
+    {
+        private void UNetVersion()
+    {
+    }
+    override public bool OnSerialize (NetworkWriter writer, bool forceAll)
+    {
+        bool flag = default(bool);
+        bool result = base.OnSerialize(writer, forceAll);
+
+        return flag |result;
+    }
+
+    override public void OnDeserialize (NetworkReader reader, bool initialState)
+    {
+        base.OnDeserialize(reader, initialState);
+
+    }
+}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class Damager : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

@@ -1,0 +1,5 @@
+using Assets.Code.GameLogic.Things.SpecialFishes;
+
+public class Dorudon : Orca
+{
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LinkButton : MonoBehaviour {
+
+	public string url;
+
+	private void OnClick()
+	{
+		Application.OpenURL(url);
+	}
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class MapLightning : MonoBehaviour
+{
+	void Start ()
+	{
+	
+	}
+	
+	void Update ()
+	{
+	}
+}

@@ -1,0 +1,4 @@
+public class RequiresMap : UnityEngine.MonoBehaviour
+{
+    public string MapName = "Alpha map";
+}

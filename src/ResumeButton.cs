@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ResumeButton : MonoBehaviour {
+	
+	private void Resume()
+	{
+		Assets.Code.UI.PlaytimeMenu.Instance.Turn(true);
+	}
+}
