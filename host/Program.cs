@@ -1,8 +1,85 @@
-// The start: does the engine's part of loading the first scene and running the loop.
+// The start: does the engine's part of starting the game. It registers what each scene holds (prefabs from
+// Resources/Scenes), loads "Launch" and runs the loop, driven by commands on standard input, one a line.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
 public static class Program
 {
+    // Scene name -> the prefabs (Resources paths) the scene holds. One plain map scene serves every map name.
+    public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+    {
+        { "Launch", new[] { "Scenes/Launch" } },
+    };
+
+    // Unity runs the game in its own folder, where the game keeps Settings/; here that folder is the data path.
+    public static void Boot()
+    {
+        System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.persistentDataPath, "Settings"));
+        System.IO.Directory.SetCurrentDirectory(Application.persistentDataPath);
+
+        foreach (var scene in Scenes)
+        {
+            var prefabs = scene.Value;
+            SceneManager.RegisterScene(scene.Key, () =>
+            {
+                foreach (var path in prefabs)
+                {
+                    var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
+                    go.name = go.name.Replace("(Clone)", string.Empty);
+                }
+            });
+        }
+    }
+
     public static int Main(string[] args)
     {
+        Boot();
+        SceneManager.LoadScene("Launch");
+        GameLoop.Step();
+
+        string line;
+        while (!GameLoop.Stopped && (line = Console.ReadLine()) != null)
+        {
+            var parts = line.Trim().Split(new[] { ' ' }, 2);
+            var arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (parts[0])
+            {
+                case "": break;
+                case "wait": GameLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "press": Input.Press(Key(arg)); GameLoop.Step(); break;
+                case "hold": Input.Hold(Key(arg)); break;
+                case "release": Input.Release(Key(arg)); break;
+                case "click": Click(arg); GameLoop.Step(); break;
+                case "screen": Screen(); break;
+                case "quit": Application.Quit(); break;
+                default: Console.WriteLine("unknown command: " + parts[0]); break;
+            }
+        }
         return 0;
+    }
+
+    static KeyCode Key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    static void Click(string name)
+    {
+        var item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name);
+        if (item == null) Console.WriteLine("nothing to click named " + name);
+        else item.SimulateClick();
+    }
+
+    static void Screen()
+    {
+        Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
+        foreach (var text in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>())
+            Console.WriteLine("text " + text.gameObject.name + ": " + text.text);
+        foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
+            Console.WriteLine("object " + go.name);
     }
 }

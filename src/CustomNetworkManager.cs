@@ -1,6 +1,6 @@
 using Assets.Code.Generic;
 using Assets.Code.GameLogic.UI.Dialogues;
-using Assets.Code.GameLogic.UI.Settings.Gameplay;
+using Mode = Assets.Code.GameLogic.UI.Settings.Gameplay.Mode;
 using Assets.Code.Libaries;
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ using Assets.Code.Maps;
 using Assets.Code.UI;
 using Assets.Code.UI.Extensions;
 using Unity;
+using Assets.Code.Networking.NetworkMessages;
 
 public class CustomNetworkManager : NATTraversal.NetworkManager
 {
@@ -396,7 +397,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
             });
         });
     }
-    public override void OnServerRemovePlayer(NetworkConnection conn, PlayerController player)
+    public override void OnServerRemovePlayer(NetworkConnection conn, UnityEngine.Networking.PlayerController player)
     {
         if (Players.ContainsKey(conn))
         {
@@ -430,6 +431,8 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
     }
 }
 
+namespace Assets.Code.Networking.NetworkMessages
+{
 public class ServerSettingsMessage : MessageBase
 {
     public static short OPCODE = 1000;
@@ -497,6 +500,7 @@ public class ServerSettingsMessage : MessageBase
             });
         }
     }
+}
 }
 
 

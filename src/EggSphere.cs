@@ -1,3 +1,4 @@
+using Assets.Code;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.SpecialFishes;
@@ -64,7 +65,7 @@ public class EggSphere : ActiveThing
 
             if (IsPlayer)
             {
-                ToHatch.gameObject.AddComponent<PlayerController>();
+                ToHatch.gameObject.AddComponent<Assets.Code.PlayerController>();
             }
 
             transform.GetChild(0).gameObject.SetActive(true);

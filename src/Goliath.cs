@@ -1,4 +1,3 @@
-using Assets.Code.Things.Scenery;
 using UnityEngine;
 
 public class Goliath : Assets.Code.GameLogic.Things.SpecialFishes.Predator

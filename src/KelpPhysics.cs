@@ -6,6 +6,7 @@ using Debug = UnityEngine.Debug;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.GameLogic;
 using Object = UnityEngine.Object;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 [ExecuteInEditMode]
 public class KelpPhysics : MonoBehaviour

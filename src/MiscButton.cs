@@ -14,7 +14,6 @@ using Assets.Code.Libaries.Generic;
 using Assets.Code.Scripts.misc;
 using Pathfinding.Legacy;
 using Assets.Code;
-using Fish;
 
 public class MiscButton : MonoBehaviour {
 	

@@ -2,7 +2,6 @@ using System;
 using Assets.Code;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.Maps;
-using Assets.Code.Maps.QuadTrees.Objects;
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -6,8 +6,6 @@ using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
-using Assets.Code.Maps.QuadTrees.Objects;
-using Ethereal.Networking.Extensions;
 using UnityEngine;
 
 [ExecuteInEditMode]

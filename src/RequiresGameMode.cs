@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.UI.Settings.Gameplay;
 using UnityEngine;
 
 /// <summary>

@@ -23,13 +23,16 @@ namespace Assets.Code {
         public enum SkinType {
             Leather,
             Scale,
-            Plate
+            Plate,
+            Fur,
+            Normal
         }
 
         public enum MouthType {
             Teeth,
             Beak,
-            Empty
+            Empty,
+            Normal
         }
 
         public SkinType Skin;
@@ -225,6 +228,10 @@ namespace Assets.Code {
             BreakIntoMeat();
         }
 
+        public void CallCmdBreakIntoMeat() {
+            SendCommand("CmdBreakIntoMeat");
+        }
+
         public virtual void BreakIntoMeat() {
             if (Gameplay.GM == Gameplay.Mode.Halloween) {
                 Remove();
@@ -370,6 +377,14 @@ namespace Assets.Code {
         public void CmdEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type) {
             if (caster == null || target == null) return;
             CallRpcEvent(caster, target, type);
+        }
+
+        public void CallCmdEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type) {
+            SendCommand("CmdEvent", caster, target, type);
+        }
+
+        public void CallRpcEvent(NetworkIdentity caster, NetworkIdentity target, ThingAction.Type type) {
+            SendRPC("RpcEvent", caster, target, type);
         }
 
         [ClientRpc(channel = Channels.DefaultUnreliable)]

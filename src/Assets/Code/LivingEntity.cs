@@ -40,7 +40,7 @@ namespace Assets.Code {
 		}
 
 		public SurvivalSpawnType SpawnType;
-		public enum SurvivalSpawnType {NONE, Egg, LiveBirth}
+		public enum SurvivalSpawnType {NONE, Egg, LiveBirth, Special, None = NONE}
 
 		//fish mouth
 		public MouthType Mouth;
@@ -49,7 +49,8 @@ namespace Assets.Code {
 		{
 			Normal = 0,
 			Poison = 1,
-			Electricity = 2
+			Electricity = 2,
+			Physical = 3
 		}
 
 		//Fish amounts and fish table
@@ -650,7 +651,12 @@ namespace Assets.Code {
 			SeekingFood,
 			Killing,
 			Idle,
-			Mating
+			Mating,
+			Attacking,
+			None,
+			Scared,
+			Alone,
+			SearchingForFood
 		}
 
 		[SerializeField] private bool _isPlayable;
@@ -2933,7 +2939,7 @@ namespace Assets.Code {
 			}
 		}
 
-		public void Cast(ThingAction.Type t, bool start) {
+		public void Cast(ThingAction.Type t, bool start = true) {
 			if (t == ThingAction.Type.Eat && Mouth == MouthType.Beak) {
 				t = ThingAction.Type.Beak;
 			}

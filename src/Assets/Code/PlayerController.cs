@@ -824,6 +824,25 @@ namespace Assets.Code
 			return desiredPos;
 		}
 
+		// Where the line through point1 and point2 crosses the circle around (cx, cy); returns how many points it found.
+		private static int FindLineCircleIntersections(float cx, float cy, float radius, Vector3 point1, Vector3 point2, out Vector3 intersection1, out Vector3 intersection2)
+		{
+			float dx = point2.x - point1.x;
+			float dy = point2.y - point1.y;
+			float a = dx * dx + dy * dy;
+			float b = 2 * (dx * (point1.x - cx) + dy * (point1.y - cy));
+			float c = (point1.x - cx) * (point1.x - cx) + (point1.y - cy) * (point1.y - cy) - radius * radius;
+			float det = b * b - 4 * a * c;
+			intersection1 = intersection2 = new Vector3(float.NaN, float.NaN);
+			if (a <= 0.0000001f || det < 0)
+				return 0;
+			float t1 = (-b + Mathf.Sqrt(det)) / (2 * a);
+			float t2 = (-b - Mathf.Sqrt(det)) / (2 * a);
+			intersection1 = new Vector3(point1.x + t1 * dx, point1.y + t1 * dy);
+			intersection2 = new Vector3(point1.x + t2 * dx, point1.y + t2 * dy);
+			return det == 0 ? 1 : 2;
+		}
+
 		private Vector3 FixWaterPosition(Vector3 desiredPos,float len) 
 		{
 			Vector3 position = transform.position;

@@ -4,7 +4,6 @@ namespace Assets.Code.GameLogic
     using Assets.Code.GameLogic.Things.SpecialFishes;
     using Assets.Code.GameLogic.Things.Extensions;
     using Assets.Code.Libaries.Generic;
-    using DecalSystem;
     using UnityEngine;
 
     public class MaterialManager : AutoSerializedAsset<MaterialManager>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things;
-using Assets.Code.GameLogic.Things.Human;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Generic;

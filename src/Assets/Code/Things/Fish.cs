@@ -12,11 +12,11 @@ using Assets.Code.GameLogic.Audio;
 using Assets.Code.Maps;
 using UnityEngine;
 using UnityEngine.Networking;
-using Assets.Code.GameLogic.Things.Creatures;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Extensions;
 using Assets.Code.GameLogic.Things.Abilities.Extensions.Passives;
 using Assets.Code.GameLogic.Things.Group;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.Things
 {

@@ -1,5 +1,4 @@
 using Assets.Code.Generic;
-using Assets.Code.GameLogic.GameStates.FsmStates;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.Networking.NetworkMessages;

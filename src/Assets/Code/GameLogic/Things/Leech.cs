@@ -1,9 +1,6 @@
 using UnityEngine;
 using Assets.Code.GameLogic.Things;
 using UnityEngine.Networking;
-using Assets.Code.GameLogic.Things.KillingObjects;
-using Assets.Code.GameLogic.GameCore.Players;
-using Assets.Code.GameLogic.GameCore;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
 

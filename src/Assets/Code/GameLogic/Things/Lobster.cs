@@ -1,6 +1,7 @@
 using UnityEngine;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.Things.SpecialFishes;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 namespace Assets.Code.GameLogic.Things
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Assets.Code.Libaries;
 using Assets.Code.Maps;
-using Assets.Code.Maps.QuadTrees.Objects;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

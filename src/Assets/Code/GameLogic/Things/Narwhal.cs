@@ -1,7 +1,6 @@
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Maps;
-using Assets.Code.Maps.QuadTrees.Objects;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things

@@ -258,7 +258,7 @@ namespace Assets.Code.GameLogic.Things
             if (TargetToEat != null)
             {
 
-                if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficulty.Easy)
+                if (JsonMonoSingleton<Gameplay, Gameplay.B, Gameplay.S, Gameplay.I, Gameplay.F>.Instance.Difficulty == Gameplay.Difficult.Easy)
                 {
                     if (Chance(3))
                     {

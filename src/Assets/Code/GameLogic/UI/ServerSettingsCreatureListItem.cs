@@ -3,6 +3,7 @@ using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.UI.Server;
 using Assets.Code.Things.SpecialFishes;
+using Assets.Code.Networking.NetworkMessages;
 using UnityEngine;
 using Random = System.Random;
 

@@ -5,6 +5,7 @@ using UnityEngine.Serialization;
 using Assets.Code.GameLogic;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.UI.Settings;
+using Settings = Assets.Code.GameLogic.UI.Settings;
 
 
 namespace Assets.Code.Things.Extensions

@@ -359,7 +359,7 @@ if (Buttons.Count > 0)
 		{
 			if (Gameplay.Instance.GameMode == Gameplay.Mode.Survival)
 			{
-				return livingEntity.SpawnType != LivingEntity.Type.Special && livingEntity.IsPlayable;
+				return livingEntity.SpawnType != LivingEntity.SurvivalSpawnType.Special && livingEntity.IsPlayable;
 			}
 
 			if (Gameplay.Instance.GameMode == Gameplay.Mode.Crab_madness) {

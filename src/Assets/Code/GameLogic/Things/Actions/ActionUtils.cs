@@ -9,7 +9,6 @@ using Assets.Code.Generic;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using Assets.Code.Things.Extensions;
-using Assets.Code.Things.Fishes;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.Actions

@@ -111,7 +111,8 @@ namespace Assets.Code.GameLogic.Things.Actions {
               Swing,
               Harpoon,
               TentacleGrab,
-              Devour
+              Devour,
+              Damage
         }
     }
 }

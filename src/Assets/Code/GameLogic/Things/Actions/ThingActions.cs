@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.Borders;
 using System.Collections.Generic;
 using UnityEngine;
 

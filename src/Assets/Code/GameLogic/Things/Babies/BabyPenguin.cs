@@ -1,8 +1,6 @@
 using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.SpecialFishes;
-using Assets.Code.GameLogic.UI.Tutorial;
 using Assets.Code.Generic;
-using Assets.Code.Networking;
 using Assets.Code.Things;
 using System;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using UnityEngine.Networking;
-using Assets.Code.GameLogic.Things.BaseClasses;
-using Assets.Code.GameLogic.Things.Whales;
 using Assets.Code.Things;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Assets.Code.GameLogic.Things.Group;
-using Assets.Code.SteamStatsAndAchievements;
 
 namespace Assets.Code.GameLogic.Things.Crabs
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using Assets.Code.GameLogic.Things.Group;
 using System.Collections.Generic;
 using Assets.Code.Things;
-using Assets.Code.SteamStatsAndAchievements;
 
 namespace Assets.Code.GameLogic.Things.Crabs
 {
@@ -70,8 +69,8 @@ namespace Assets.Code.GameLogic.Things.Crabs
         public void GiveScepter(KingScepter kingScepter)
         {
             StartCoroutine(scepterMovement(kingScepter));
-            if (!SteamStatsAndAchievements.SteamStatsAndAchievements.IsAchieved(SteamStatsAndAchievements.SteamStatsAndAchievements.Achievement.ACH_CONQUEROR_CRAB2))
-                SteamStatsAndAchievements.SteamStatsAndAchievements.Achieve(SteamStatsAndAchievements.SteamStatsAndAchievements.Achievement.ACH_CONQUEROR_CRAB2);
+            if (!SteamStatsAndAchievements.IsAchieved(SteamStatsAndAchievements.Achievement.ACH_CONQUEROR_CRAB2))
+                SteamStatsAndAchievements.Achieve(SteamStatsAndAchievements.Achievement.ACH_CONQUEROR_CRAB2);
         }
 
         IEnumerator scepterMovement(KingScepter kingScepter)

@@ -1,8 +1,6 @@
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using UnityEngine;
-using Assets.Code.Things.Core;
 using Assets.Code.Things;
-using Assets.Code.Things.Effects;
 using Assets.Code.GameLogic.Things.Crabs;
 
 namespace Assets.Code.GameLogic.Things.Crabs

@@ -1,6 +1,5 @@
 using Assets.Code;
 using Assets.Code.GameLogic.Things.Extensions;
-using Assets.Code.ServerStuff;
 using Edelweiss.DecalSystem;
 using UnityEngine;
 

@@ -40,7 +40,7 @@ namespace Assets.Code.GameLogic.Things.Foods
             if(Invisible)
             {
                 var skinnedMeshRenderer1 = GetComponentInChildren<Renderer>();
-                skinnedMeshRenderer1.sharedMaterial = skinnedMeshRenderer1.sharedMaterial.GetCamoMat();
+                skinnedMeshRenderer1.sharedMaterial = MaterialManager.GetCamoMat(skinnedMeshRenderer1.sharedMaterial);
                 skinnedMeshRenderer1.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
             }
             OnDeath += () => {

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.Boids;
 using Assets.Code.Things.Foods;
 using UnityEngine;
 using UnityEngine.Networking;

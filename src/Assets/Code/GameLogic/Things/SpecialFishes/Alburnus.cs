@@ -1,6 +1,5 @@
 using Assets.Code.GameLogic.UI.Settings;
 using Assets.Code.Things;
-using Assets.Code.Things.Actions;
 using Assets.Code.Things.Foods;
 using Assets.Code.Things.SpecialFishes;
 using UnityEngine;

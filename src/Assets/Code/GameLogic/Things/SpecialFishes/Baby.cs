@@ -286,7 +286,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 }
             }
         }
-        public override void TakeDamage(float damage, LivingEntity Attacker, Assets.Code.Things.LivingEntity.DamageType type)
+        public override void TakeDamage(float damage, LivingEntity Attacker, Assets.Code.LivingEntity.DamageType type)
         {
 
             base.TakeDamage(damage, Attacker, type);

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Code.GameLogic.Pools.Implementation;
 using Assets.Code.Maps;
 using Assets.Code.Things;
 using UnityEngine;

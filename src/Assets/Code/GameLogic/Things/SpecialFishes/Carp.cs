@@ -5,9 +5,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections.Generic;
 using System;
-using DigitalFlock;
 using Assets.Code.GameLogic.Things.Foods;
-using Assets.Code.UI.InGameHud;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
 {

@@ -1,5 +1,4 @@
 using System;
-using Assets.Code.Generic.Wizard;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

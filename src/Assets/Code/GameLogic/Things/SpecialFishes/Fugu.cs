@@ -1,4 +1,3 @@
-using Assets.Code.Things.Scenery;
 using UnityEngine;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.Things.ControllerSystem;
 using Assets.Code.Things.Foods;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Assets.Code.GameLogic.WorldGen;
 using Assets.Code.Libaries.Generic;
 using Assets.Code.Things;
 using Assets.Code.Things.Foods;

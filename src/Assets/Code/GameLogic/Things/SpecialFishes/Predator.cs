@@ -95,7 +95,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             }
         }
 
-        public override void DealDamage(ActiveThing thing, float damage, DamageType type)
+        public override void DealDamage(ActiveThing thing, float damage, DamageType type = DamageType.Normal)
         {
             base.DealDamage(thing, damage, type);
             if(!(thing is Food))

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Networking;
-using Assets.Code.GameLogic.Enviroment;
 
 namespace Assets.Code.GameLogic.Things.SpecialFishes
 {

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.Networking;
-using Assets.Code.LivingEntity;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Enviroment;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using DigitalSalmon;
 using Assets.Code.Things;

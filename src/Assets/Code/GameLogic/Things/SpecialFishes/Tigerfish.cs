@@ -1,8 +1,6 @@
 using UnityEngine;
-using Assets.Code.LivingEntity;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Enviroment;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.Things;
 

@@ -5,13 +5,11 @@ using UnityEngine.Serialization;
 
 using DigitalSalmon;
 using DigitalSalmon.Extensions;
-using Assets.Code.GamePlay;
 
 using Random = UnityEngine.Random;
 
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Crabs;
-using Assets.Code.GameLogic.Enviroment;
 
 using Assets.Code.Things;
 using Assets.Code.GameLogic.Things.SpecialFishes;

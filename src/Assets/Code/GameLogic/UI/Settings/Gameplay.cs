@@ -10,7 +10,7 @@ namespace Assets.Code.GameLogic.UI.Settings {
 
 	    public enum Difficult
 	    {
-		    Easy = 0, Normal = 5, Hard = 7, Harmonic = -1
+		    Easy = 0, Normal = 5, Hard = 7, Harmonic = -1, Miserable = 10
 	    }
 
         public enum Mode {
@@ -18,7 +18,9 @@ namespace Assets.Code.GameLogic.UI.Settings {
             Deathmatch = 1,
             Crab_madness = 2,
             Halloween = 3,
-            Survival = 4
+            Survival = 4,
+            Normal = ALL,
+            all = ALL
         }
 
         public enum B {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Code.GameLogic.Extensions;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

@@ -9,7 +9,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Actives
         public override void Activate(LivingEntity e)
         {
             base.Activate(e);
-            Assets.Code.GameLogic.Things.SpecialFishes.Megalograptus m = e as Megalograptus;
+            Assets.Code.GameLogic.Things.Megalograptus m = e as Megalograptus;
             m.OnActiveCast();
         }
     }

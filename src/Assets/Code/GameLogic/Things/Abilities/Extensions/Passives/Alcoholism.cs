@@ -1,7 +1,6 @@
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Crabs;
 using Assets.Code.GameLogic.Things.Foods;
-using Assets.Code.GameLogic.Things.Weapons;
 using Assets.Code.Maps;
 using Assets.Code.Generic;
 using Assets.Code.Things;

@@ -1,3 +1,4 @@
+using Assets.Code.GameLogic.Audio;
 using Assets.Code.GameLogic.Things.Actions;
 using Assets.Code.GameLogic.Things.Extensions;
 using Assets.Code.GameLogic.Things.Foods;

@@ -1,0 +1,11 @@
+namespace DRAVOVIA.Adaptos
+{
+    public enum AdaptosTrackMarker
+    {
+        any,
+        A,
+        B,
+        C,
+        D
+    }
+}

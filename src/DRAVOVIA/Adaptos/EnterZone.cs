@@ -1,0 +1,8 @@
+namespace DRAVOVIA.Adaptos
+{
+    public enum EnterZone
+    {
+        fromNextCuePoint,
+        fromLastEnd
+    }
+}

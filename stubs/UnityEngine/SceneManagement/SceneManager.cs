@@ -1,0 +1,95 @@
+// Stands in for UnityEngine.SceneManagement (SceneManager, Scene, LoadSceneMode). A scene is what the host registers
+// for its name (RegisterScene); a load, applied at the end of the frame, destroys what is not DontDestroyOnLoad and
+// builds the named scene.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode
+    {
+        Single = 0,
+        Additive = 1
+    }
+
+    public struct Scene
+    {
+        public string name { get; internal set; }
+    }
+
+    public static class SceneManager
+    {
+        private static readonly Dictionary<string, Action> Builds = new Dictionary<string, Action>(StringComparer.OrdinalIgnoreCase);
+        private static Scene _active = new Scene { name = string.Empty };
+        private static string _pending;
+        private static AsyncOperation _pendingOp;
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
+        public static void RegisterScene(string name, Action build)
+        {
+            Builds[name] = build;
+        }
+
+        public static Scene GetActiveScene()
+        {
+            return _active;
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            LoadSceneAsync(sceneName);
+        }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName)
+        {
+            _pending = sceneName;
+            _pendingOp = new AsyncOperation();
+            return _pendingOp;
+        }
+
+        internal static void ApplyPendingLoad()
+        {
+            if (_pending == null)
+            {
+                return;
+            }
+            string name = _pending;
+            AsyncOperation op = _pendingOp;
+            _pending = null;
+            _pendingOp = null;
+            GameLoop.DestroyScene(false);
+            string registered = Builds.Keys.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+            _active = new Scene { name = registered ?? name };
+            Time.LevelLoaded();
+            try
+            {
+                Action build;
+                if (Builds.TryGetValue(name, out build))
+                {
+                    build();
+                }
+                op.isDone = true;
+                if (sceneLoaded != null)
+                {
+                    sceneLoaded(_active, LoadSceneMode.Single);
+                }
+            }
+            catch (Exception e)
+            {
+                GameLoop.Report(e);
+            }
+        }
+
+        internal static void Reset()
+        {
+            Builds.Clear();
+            sceneLoaded = null;
+            _pending = null;
+            _pendingOp = null;
+            _active = new Scene { name = string.Empty };
+        }
+    }
+}

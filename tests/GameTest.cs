@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts the engine afresh, with its PlayerPrefs and Settings in a folder of its own.
+public abstract class GameTest : IDisposable
+{
+    protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "fishgame-test-" + Guid.NewGuid().ToString("N"));
+
+    protected GameTest()
+    {
+        Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        GameLoop.Reset();
+        Program.Boot();
+    }
+
+    protected static void Load(string scene)
+    {
+        SceneManager.LoadScene(scene);
+        GameLoop.Step();
+    }
+
+    public void Dispose()
+    {
+        Assert.Empty(GameLoop.Exceptions);
+        GameLoop.Reset();
+        Directory.SetCurrentDirectory(Path.GetTempPath());
+        Directory.Delete(DataPath, true);
+    }
+}
