@@ -13,6 +13,12 @@ public static class Program
     public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
     {
         { "Launch", new[] { "Scenes/Launch" } },
+        { "River map", new[] { "Scenes/Map" } },
+        { "Beta map", new[] { "Scenes/Map" } },
+        { "Beta map-halloween", new[] { "Scenes/Map" } },
+        { "Coralreef map", new[] { "Scenes/Map" } },
+        { "Alpha map", new[] { "Scenes/Map" } },
+        { "Great map", new[] { "Scenes/Map" } },
     };
 
     // Unity runs the game in its own folder, where the game keeps Settings/; here that folder is the data path.

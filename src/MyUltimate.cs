@@ -25,4 +25,13 @@ public class MyUltimate : MonoBehaviour
             }
         }
     }
+
+    void Update()
+    {
+        var livingEntity = PlayerController.Instance != null ? PlayerController.Instance.CurrentLivingEntity : null;
+        if (livingEntity == null || livingEntity.Ultimate == null)
+        {
+            gameObject.SetActive(false);
+        }
+    }
 }

@@ -22,7 +22,17 @@ namespace UnityEngine
             }
             var bundle = new AssetBundle();
             bundle.name = Path.GetFileName(path);
-            using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(path)))
+            JsonDocument doc;
+            try
+            {
+                doc = JsonDocument.Parse(File.ReadAllText(path));
+            }
+            catch (JsonException)
+            {
+                Debug.LogError("Failed to read data for the AssetBundle '" + path + "'.");
+                return null;
+            }
+            using (doc)
             {
                 JsonElement root = doc.RootElement;
                 JsonElement value;

@@ -1,23 +1,31 @@
 using System;
+using System.Collections;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Assets.Code.UI
 {
-    public static class LoadingScreen
+    // Loads a scene, then runs the caller's action once the scene's objects have started.
+    public class LoadingScreen : MonoBehaviour
     {
         public static string SceneName { get; private set; }
+
+        private Action _onLoaded;
 
         public static void Load(string sceneName, Action onLoaded = null)
         {
             SceneName = sceneName;
-            UnityEngine.Events.UnityAction<Scene, LoadSceneMode> loaded = null;
-            loaded = (scene, mode) =>
-            {
-                SceneManager.sceneLoaded -= loaded;
-                if (onLoaded != null) onLoaded();
-            };
-            SceneManager.sceneLoaded += loaded;
+            var screen = new GameObject("LoadingScreen").AddComponent<LoadingScreen>();
+            DontDestroyOnLoad(screen.gameObject);
+            screen._onLoaded = onLoaded;
             SceneManager.LoadScene(sceneName);
+        }
+
+        private IEnumerator Start()
+        {
+            yield return null;
+            if (_onLoaded != null) _onLoaded();
+            Destroy(gameObject);
         }
     }
 }

@@ -36,6 +36,11 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
 
         private void Refresh()
         {
+            if (CustomNetworkManager.Instance == null)
+            {
+                StatusLabel.text = "The network is not available.";
+                return;
+            }
             StatusLabel.text = "Searching for servers...";
             CustomNetworkManager.Instance.MatchMaker.ListMatches(0, 50, string.Empty, false, 0, 0, OnMatchList);
         }
