@@ -9,16 +9,18 @@ using UnityEngine.SceneManagement;
 
 public static class Program
 {
-    // Scene name -> the prefabs (Resources paths) the scene holds. One plain map scene serves every map name.
-    public static readonly Dictionary<string, string[]> Scenes = new Dictionary<string, string[]>
+    // Scene name -> the folder under Resources/Scenes whose prefabs the scene holds. One plain map scene serves every map name.
+    public static readonly Dictionary<string, string> Scenes = new Dictionary<string, string>
     {
-        { "Launch", new[] { "Scenes/Launch" } },
-        { "River map", new[] { "Scenes/Map" } },
-        { "Beta map", new[] { "Scenes/Map" } },
-        { "Beta map-halloween", new[] { "Scenes/Map" } },
-        { "Coralreef map", new[] { "Scenes/Map" } },
-        { "Alpha map", new[] { "Scenes/Map" } },
-        { "Great map", new[] { "Scenes/Map" } },
+        { "Launch", "Launch" },
+        { "MainMenu", "MainMenu" },
+        { "Empty", "Empty" },
+        { "River map", "Map" },
+        { "Beta map", "Map" },
+        { "Beta map-halloween", "Map" },
+        { "Coralreef map", "Map" },
+        { "Alpha map", "Map" },
+        { "Great map", "Map" },
     };
 
     // Unity runs the game in its own folder, where the game keeps Settings/; here that folder is the data path.
@@ -26,19 +28,22 @@ public static class Program
     {
         System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Application.persistentDataPath, "Settings"));
         System.IO.Directory.SetCurrentDirectory(Application.persistentDataPath);
-
         foreach (var scene in Scenes)
+            RegisterScene(scene.Key, scene.Value);
+    }
+
+    // The scene builds the prefabs of its folder, but those named in leaveOut (tests use it to start behind OnlineState).
+    public static void RegisterScene(string scene, string folder, params string[] leaveOut)
+    {
+        SceneManager.RegisterScene(scene, () =>
         {
-            var prefabs = scene.Value;
-            SceneManager.RegisterScene(scene.Key, () =>
+            foreach (var prefab in Resources.LoadAll<GameObject>("Scenes/" + folder))
             {
-                foreach (var path in prefabs)
-                {
-                    var go = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
-                    go.name = go.name.Replace("(Clone)", string.Empty);
-                }
-            });
-        }
+                if (leaveOut.Contains(prefab.name)) continue;
+                var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+                go.name = prefab.name;
+            }
+        });
     }
 
     public static int Main(string[] args)

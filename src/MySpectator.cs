@@ -1,3 +1,4 @@
+using Assets.Code.GameLogic.UI;
 using UnityEngine;
 
 public class MySpectator : MonoBehaviour
@@ -9,12 +10,12 @@ public class MySpectator : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        gameObject.SetActive(SpectateController.Instance != null && SpectateController.Instance.enabled);
+        gameObject.SetActive(SpectateButton.IsSpectating);
     }
 
     void Update()
     {
-        var entity = SpectateController.Instance != null ? SpectateController.Instance.SpectatingEntity : null;
+        var entity = SpectateController.Instance.SpectatingEntity;
         label.text = entity != null ? "Spectating: " + entity.name.Replace("(Clone)", string.Empty) + " (level " + entity.Level + ")" : "Spectating";
     }
 }

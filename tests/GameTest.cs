@@ -18,8 +18,10 @@ public abstract class GameTest : IDisposable
         Program.Boot();
     }
 
-    protected static void Load(string scene)
+    // Loads a scene as the start does, without the prefabs named in leaveOut (e.g. "OnlineState").
+    protected static void Load(string scene, params string[] leaveOut)
     {
+        Program.RegisterScene(scene, Program.Scenes[scene], leaveOut);
         SceneManager.LoadScene(scene);
         GameLoop.Step();
     }

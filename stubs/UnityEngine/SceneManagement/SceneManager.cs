@@ -1,19 +1,12 @@
-// Stands in for UnityEngine.SceneManagement (SceneManager, Scene, LoadSceneMode). A scene is what the host registers
+// Stands in for UnityEngine.SceneManagement (SceneManager, Scene). A scene is what the host registers
 // for its name (RegisterScene); a load, applied at the end of the frame, destroys what is not DontDestroyOnLoad and
 // builds the named scene.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode
-    {
-        Single = 0,
-        Additive = 1
-    }
-
     public struct Scene
     {
         public string name { get; internal set; }
@@ -25,8 +18,6 @@ namespace UnityEngine.SceneManagement
         private static Scene _active = new Scene { name = string.Empty };
         private static string _pending;
         private static AsyncOperation _pendingOp;
-
-        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
         public static void RegisterScene(string name, Action build)
         {
@@ -72,10 +63,6 @@ namespace UnityEngine.SceneManagement
                     build();
                 }
                 op.isDone = true;
-                if (sceneLoaded != null)
-                {
-                    sceneLoaded(_active, LoadSceneMode.Single);
-                }
             }
             catch (Exception e)
             {
@@ -86,7 +73,6 @@ namespace UnityEngine.SceneManagement
         internal static void Reset()
         {
             Builds.Clear();
-            sceneLoaded = null;
             _pending = null;
             _pendingOp = null;
             _active = new Scene { name = string.Empty };
