@@ -92,5 +92,8 @@ public static class Program
             Console.WriteLine("text " + text.gameObject.name + ": " + text.text);
         foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
             Console.WriteLine("object " + go.name);
+        foreach (var creature in UnityEngine.Object.FindObjectsOfType<Assets.Code.LivingEntity>())
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "creature {0}{1}: level {2}, health {3:0.#}/{4:0.#}, at {5}",
+                creature.name, creature.IsMyPlayer ? " (player)" : string.Empty, creature.Level, creature.Health, creature.MaxHealth, creature.transform.position));
     }
 }
