@@ -2,6 +2,7 @@
 // components; activation sends Awake/OnEnable/OnDisable to its behaviours; messages are sent by name.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -113,10 +114,43 @@ namespace UnityEngine
                 }
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            if (c is MonoBehaviour)
+            {
+                FillSerialized(c);
+            }
             c.go = this;
             components.Add(c);
             c.Refresh();
             return c;
+        }
+
+        // Unity's serializer leaves no serialized string, array or list of a script null.
+        private static void FillSerialized(Component c)
+        {
+            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(flags))
+                {
+                    if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)) || f.GetValue(c) != null)
+                    {
+                        continue;
+                    }
+                    Type ft = f.FieldType;
+                    if (ft == typeof(string))
+                    {
+                        f.SetValue(c, string.Empty);
+                    }
+                    else if (ft.IsArray)
+                    {
+                        f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                    }
+                    else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(c, Activator.CreateInstance(ft));
+                    }
+                }
+            }
         }
 
         public T GetComponent<T>()

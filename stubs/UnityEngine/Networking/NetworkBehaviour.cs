@@ -14,18 +14,12 @@ namespace UnityEngine.Networking
         {
             get
             {
-                if (_identity == null)
+                if (_identity == null || _identity.gameObject != gameObject)
                 {
                     _identity = GetComponent<NetworkIdentity>();
                 }
                 return _identity;
             }
-        }
-
-        internal void ResetIdentity()
-        {
-            _identity = null;
-            _dirtyBits = 0;
         }
 
         public bool isServer

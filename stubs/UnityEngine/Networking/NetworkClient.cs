@@ -195,7 +195,6 @@ namespace UnityEngine.Networking
             {
                 identity = go.AddComponent<NetworkIdentity>();
             }
-            identity.ResetCopy();
             identity.netId = new NetworkInstanceId(id);
             identity.prefabPath = path;
             identity.client = this;

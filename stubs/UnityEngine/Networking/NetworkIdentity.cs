@@ -45,18 +45,18 @@ namespace UnityEngine.Networking
             }
         }
 
-        internal void ResetCopy()
+        void Awake()
         {
             _isServer = false;
             _behaviours = null;
+            client = null;
+            netId = new NetworkInstanceId(0);
             isClient = false;
             isLocalPlayer = false;
             hasAuthority = false;
+            playerControllerId = -1;
             connectionToClient = null;
-            foreach (var b in behaviours)
-            {
-                b.ResetIdentity();
-            }
+            connectionToServer = null;
         }
 
         internal void StopServer()

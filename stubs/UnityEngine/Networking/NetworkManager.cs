@@ -18,6 +18,7 @@ namespace UnityEngine.Networking
         {
             if (singleton != null && singleton != this)
             {
+                enabled = false;
                 Destroy(gameObject);
                 return;
             }

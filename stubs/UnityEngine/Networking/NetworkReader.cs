@@ -16,10 +16,6 @@ namespace UnityEngine.Networking
             _buffer = buffer;
         }
 
-        public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
-        {
-        }
-
         public byte ReadByte()
         {
             if (_position >= _buffer.Length)

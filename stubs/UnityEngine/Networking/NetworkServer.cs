@@ -21,7 +21,7 @@ namespace UnityEngine.Networking
             get { return s_Active; }
         }
 
-        public static int listenPort
+        internal static int listenPort
         {
             get { return s_ListenPort; }
         }

@@ -10,7 +10,8 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
         public int MaxMessages = 6;
 
         private readonly List<string> _messages = new List<string>();
-        private float _openedAt;
+        private int _openedFrame;
+        private int _closedFrame = -1;
 
         public static ChatInterfaces Instance { get; private set; }
 
@@ -35,7 +36,13 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
 
         void OnEnable()
         {
-            _openedAt = Time.unscaledTime;
+            if (_closedFrame == Time.frameCount)
+            {
+                // The Enter that sent a message must not open the chat again.
+                gameObject.SetActive(false);
+                return;
+            }
+            _openedFrame = Time.frameCount;
             Input.Text = string.Empty;
             Input.SetFocus();
         }
@@ -49,7 +56,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
             }
 
             bool enter = UnityEngine.Input.GetKeyDown(KeyCode.Return) || UnityEngine.Input.GetKeyDown(KeyCode.KeypadEnter);
-            if (!enter || Time.unscaledTime <= _openedAt)
+            if (!enter || Time.frameCount == _openedFrame)
             {
                 return;
             }
@@ -60,6 +67,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
                 string sender = CustomNetworkManager.IsClient || CustomNetworkManager.IsServer ? Steamworks.SteamFriends.GetPersonaName() : "You";
                 PlayerController.Instance.CurrentLivingEntity.CmdSendChatMessage(sender + ":^c9999 " + text);
             }
+            _closedFrame = Time.frameCount;
             gameObject.SetActive(false);
         }
 
