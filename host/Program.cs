@@ -80,7 +80,10 @@ public static class Program
 
     static void Click(string name)
     {
-        var item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.gameObject.name == name);
+        // By the object's name, else by the text it shows (the entries of a list are copies of one object).
+        var items = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>();
+        var item = items.FirstOrDefault(i => i.gameObject.name == name)
+            ?? items.FirstOrDefault(i => i.GetComponentsInChildren<tk2dTextMesh>().Any(t => t.text == name));
         if (item == null) Console.WriteLine("nothing to click named " + name);
         else item.SimulateClick();
     }

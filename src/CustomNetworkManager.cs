@@ -468,8 +468,8 @@ public class ServerSettingsMessage : MessageBase
 
         writer.Write(ServerSettings.Instance[ServerSettings.F.ExperienceRate]);
         writer.Write(MaxLevel);
-        writer.Write(_fishSpawnsEnabled.Count);
-        foreach (var i in _fishSpawnsEnabled)
+        writer.Write(FishSpawnsEnabled.Count);
+        foreach (var i in FishSpawnsEnabled)
         {
             writer.Write(i.Key);
             writer.Write((byte)(i.Value.AllowBotSpawn ? 1 : 0));

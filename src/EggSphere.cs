@@ -102,7 +102,7 @@ public class EggSphere : ActiveThing
             var mat = Instantiate(GetComponent<Renderer>().material);
             try
             {
-                var c = e.GetComponentInChildren<Eye>().DefaultMaterial.GetColor("_skinColor");
+                var c = e.GetComponentInChildren<Eye>(true).DefaultMaterial.GetColor("_skinColor");
                 mat.name = "EGG MAT: " + e.name + " (" + c + ")";
                 float h, s, v;
                 Color.RGBToHSV(c, out h, out s, out v);

@@ -11,6 +11,7 @@ public class LaunchTests : GameTest
     [Fact]
     public void FirstRunStoresThePatchDefaultsAndLoadsTheMainMenu()
     {
+        Program.RegisterScene("MainMenu", "MainMenu", "OnlineState");
         Load("Launch");
         GameLoop.Run(0.5f);
 

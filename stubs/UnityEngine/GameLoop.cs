@@ -100,7 +100,11 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            DestroyScene(true);
+            // What an OnDestroy creates while the scene is torn down goes too.
+            for (int i = 0; i < 5 && Objects.Count > 0; i++)
+            {
+                DestroyScene(true);
+            }
             Objects.Clear();
             Behaviours.Clear();
             Coroutines.Clear();

@@ -141,7 +141,7 @@ namespace UnityEngine
                     {
                         f.SetValue(c, string.Empty);
                     }
-                    else if (ft.IsArray)
+                    else if (ft.IsArray && ft.GetArrayRank() == 1)
                     {
                         f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                     }

@@ -1,5 +1,6 @@
 // Stands in for UnityEngine.Material, MaterialPropertyBlock, Shader, Texture, Texture2D, Sprite, Mesh and the
-// render-texture enums: placeholders that hold the values the game sets and reads back; nothing is drawn.
+// render-texture enums: placeholders that hold the values the game sets and reads back; nothing is drawn. A material
+// has a property once set, or when its shader declares it (prefab JSON "properties": a list of names).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
     public class Material : Object
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        [SerializeField] private string[] properties = new string[0];
 
         public Shader shader;
 
@@ -18,6 +20,7 @@ namespace UnityEngine
         {
             shader = source.shader;
             name = source.name;
+            properties = source.properties;
             foreach (var pair in source._values)
             {
                 _values[pair.Key] = pair.Value;
@@ -38,7 +41,7 @@ namespace UnityEngine
 
         public bool HasProperty(string name)
         {
-            return _values.ContainsKey(name);
+            return _values.ContainsKey(name) || System.Array.IndexOf(properties, name) >= 0;
         }
 
         public void SetColor(string name, Color value)

@@ -3022,7 +3022,15 @@ namespace Assets.Code {
 
 		[Command]
 		public void CmdSendChatMessage(string s) {
-			RpcSayMessage (s);
+			CallRpcSayMessage (s);
+		}
+
+		public void CallCmdSendChatMessage(string s) {
+			SendCommand("CmdSendChatMessage", s);
+		}
+
+		public void CallRpcSayMessage(string s) {
+			SendRPC("RpcSayMessage", s);
 		}
 
 		[ClientRpc]

@@ -447,7 +447,7 @@ namespace Assets.Code
 			if (ExploreDelay < 0)
 			{
 				ExploreDelay = 20000;
-				if (Gameplay.Instance.GameMode != Gameplay.Mode.Halloween)
+				if (Gameplay.Instance.GameMode != Gameplay.Mode.Halloween && CurrentLivingEntity != null)
 				{
 					Monosingleton<Audiomanager>.Instance.Music.Play(CurrentLivingEntity.GetClass() + " - Explore", 4f, true);
 				}

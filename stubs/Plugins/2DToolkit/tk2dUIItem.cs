@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's tk2dUIItem: a clickable UI item raising its events and sending its messages; SimulateClick does what a mouse click does.
+// Stands in for 2D Toolkit's tk2dUIItem: a clickable UI item raising its events and sending its messages; SimulateClick and SimulateHover do what the mouse does.
 using System;
 using UnityEngine;
 
@@ -25,6 +25,24 @@ public class tk2dUIItem : MonoBehaviour
         Raise(OnDown, SendMessageOnDownMethodName);
         Raise(OnRelease, SendMessageOnReleaseMethodName);
         Raise(OnClick, SendMessageOnClickMethodName);
+    }
+
+    // What pressing the mouse button on the item (down) or letting it go does.
+    public void SimulatePress(bool down)
+    {
+        if (enabled && gameObject.activeInHierarchy)
+        {
+            Raise(down ? OnDown : OnRelease, down ? SendMessageOnDownMethodName : SendMessageOnReleaseMethodName);
+        }
+    }
+
+    // What the mouse entering (over) or leaving the item does, when hovering is on.
+    public void SimulateHover(bool over)
+    {
+        if (isHoverEnabled)
+        {
+            Raise(over ? OnHoverOver : OnHoverOut, null);
+        }
     }
 
     private void Raise(Action handlers, string methodName)

@@ -52,7 +52,7 @@ namespace Steamworks
 
         public static SteamAPICall_t GetNumberOfCurrentPlayers()
         {
-            return SteamAPI.Call(new NumberOfCurrentPlayers_t { m_bSuccess = 1, m_cPlayers = SteamAPI.Initialized ? 1 : 0 });
+            return SteamAPI.Call(new NumberOfCurrentPlayers_t { m_bSuccess = (byte)(SteamAPI.Initialized ? 1 : 0), m_cPlayers = SteamAPI.Initialized ? 1 : 0 });
         }
 
         private static ulong GameID()

@@ -5,7 +5,7 @@ namespace UnityEngine.Networking
     {
         public static bool Ready(NetworkConnection conn)
         {
-            if (conn == null || !conn.isConnected)
+            if (conn == null || !conn.connected)
             {
                 Debug.LogError("ClientScene.Ready: no connection");
                 return false;
@@ -16,7 +16,7 @@ namespace UnityEngine.Networking
 
         public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId, MessageBase extraMessage)
         {
-            if (readyConn == null || !readyConn.isConnected)
+            if (readyConn == null || !readyConn.connected)
             {
                 Debug.LogError("ClientScene.AddPlayer: no connection");
                 return false;

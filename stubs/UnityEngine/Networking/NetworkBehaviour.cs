@@ -111,7 +111,7 @@ namespace UnityEngine.Networking
                 return;
             }
             var conn = connectionToServer;
-            if (conn == null || !conn.isConnected)
+            if (conn == null || !conn.connected)
             {
                 Debug.LogError("Command " + methodName + " on " + name + ": no connection to the server");
                 return;

@@ -32,7 +32,7 @@ namespace UnityEngine.Networking
 
         public bool isConnected
         {
-            get { return _connected && _connection != null && _connection.isConnected; }
+            get { return _connected && _connection != null && _connection.connected; }
         }
 
         public void RegisterHandler(short msgType, NetworkMessageDelegate handler)

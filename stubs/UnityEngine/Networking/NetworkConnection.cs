@@ -16,9 +16,10 @@ namespace UnityEngine.Networking
         internal float lastLatency;
         readonly List<PlayerController> _playerControllers = new List<PlayerController>();
 
+        // The host's own ends (hostId -1) never count as connected, as the game's host checks rely on.
         public bool isConnected
         {
-            get { return connected; }
+            get { return connected && hostId != -1; }
         }
 
         public List<PlayerController> playerControllers

@@ -146,7 +146,7 @@ namespace UnityEngine.Networking
             {
                 foreach (var conn in NetworkServer.connections)
                 {
-                    if (conn.isReady && conn != NetworkServer.localConnection && conn != connectionToClient)
+                    if (conn.isReady && conn.connected && conn != NetworkServer.localConnection && conn != connectionToClient)
                     {
                         targets.Add(conn);
                     }

@@ -135,7 +135,7 @@ namespace UnityEngine.Networking
         public static bool SendToAll(short msgType, MessageBase msg)
         {
             bool result = true;
-            foreach (var conn in s_Connections.ToList())
+            foreach (var conn in s_Connections.Where(c => c.connected).ToList())
             {
                 result &= conn.Send(msgType, msg);
             }
@@ -146,7 +146,7 @@ namespace UnityEngine.Networking
         {
             foreach (var conn in s_Connections.ToList())
             {
-                if (conn.isReady)
+                if (conn.isReady && conn.connected)
                 {
                     conn.SendWriter(msgType, writer);
                 }
@@ -233,7 +233,7 @@ namespace UnityEngine.Networking
             identity.StartServer(owner);
             foreach (var conn in s_Connections.ToList())
             {
-                if (conn.isReady)
+                if (conn.isReady && conn.connected)
                 {
                     ShowTo(conn, identity);
                 }
@@ -285,7 +285,7 @@ namespace UnityEngine.Networking
             writer.WritePackedUInt32(id);
             foreach (var conn in s_Connections.ToList())
             {
-                if (conn.isReady && conn != localConnection)
+                if (conn.isReady && conn.connected && conn != localConnection)
                 {
                     conn.SendWriter(MsgType.ObjectDestroy, writer);
                 }

@@ -46,7 +46,7 @@ namespace UnityEngine.Networking
         public static int GetCurrentRtt(int hostId, int connectionId, out byte error)
         {
             var conn = FindConnection(hostId, connectionId);
-            if (conn == null || !conn.isConnected)
+            if (conn == null || !conn.connected)
             {
                 error = (byte)NetworkError.WrongConnection;
                 return 0;

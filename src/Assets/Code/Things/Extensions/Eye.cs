@@ -41,7 +41,7 @@ namespace Assets.Code.Things.Extensions
             {
                 if (_defaultMaterial == null)
                 {
-                    _defaultMaterial = GetComponentInChildren<Renderer>().sharedMaterial;
+                    _defaultMaterial = GetComponentInChildren<Renderer>(true).sharedMaterial;
                 }
                 return _defaultMaterial;
             }

@@ -44,6 +44,22 @@ namespace Assets.Code.GameLogic.UI.Settings
 			}
 		}
 
+		private void Update()
+		{
+			if (_inselect != this)
+				return;
+			foreach (KeyCode key in System.Enum.GetValues(typeof(KeyCode)))
+			{
+				if (Input.GetKeyDown(key))
+				{
+					Value = (int)key;
+					_inselect = null;
+					Deselect();
+					break;
+				}
+			}
+		}
+
 		private void Select()
 		{
 			_inselect = this;

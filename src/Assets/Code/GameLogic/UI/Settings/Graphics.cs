@@ -58,6 +58,7 @@ namespace Assets.Code.GameLogic.UI.Settings {
 
 		public static void Set(Setting s, float value) {
 			_data[s] = value;
+			SaveSettings();
             if (OnChange != null) {
                 OnChange(s, value);
             }

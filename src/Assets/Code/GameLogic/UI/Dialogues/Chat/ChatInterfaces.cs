@@ -65,7 +65,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.Chat
             if (text.Length > 0 && PlayerController.Instance != null && PlayerController.Instance.CurrentLivingEntity != null)
             {
                 string sender = CustomNetworkManager.IsClient || CustomNetworkManager.IsServer ? Steamworks.SteamFriends.GetPersonaName() : "You";
-                PlayerController.Instance.CurrentLivingEntity.CmdSendChatMessage(sender + ":^c9999 " + text);
+                PlayerController.Instance.CurrentLivingEntity.CallCmdSendChatMessage(sender + ":^c9999 " + text);
             }
             _closedFrame = Time.frameCount;
             gameObject.SetActive(false);
