@@ -1,7 +1,9 @@
 using Assets.Code;
+using Assets.Code.GameLogic;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.Generic;
 using Assets.Code.Maps;
-using Assets.Code.UI;
 using Assets.Code.UI.Settings;
 using UnityEngine;
 using Xunit;
@@ -9,11 +11,6 @@ using Xunit;
 public class MechanicsTests : GameTest
 {
     static readonly Vector3 At = new Vector3(100, -20, 100);
-
-    static void LoadMap()
-    {
-        Load("River map");
-    }
 
     static T Spawn<T>(string prefab, Vector3 pos) where T : LivingEntity
     {
@@ -24,36 +21,56 @@ public class MechanicsTests : GameTest
     {
         var e = Spawn<T>(prefab, pos);
         e.gameObject.AddComponent<PlayerController>();
-        PlaytimeMenu.STATE = true;
         return e;
+    }
+
+    static KeyCode Key(Controls.Setting action)
+    {
+        return (KeyCode)Monosingleton<Controls>.Instance.Get(action);
     }
 
     static void PressAction2()
     {
-        Input.Press((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Action2));
+        Input.Press(Key(Controls.Setting.Action2));
     }
 
     [Fact]
     public void ElectricEelShockHurtsAndStunsNearbyFishAndSpendsCharge()
     {
-        LoadMap();
-        var eel = SpawnPlayer<Assets.Code.GameLogic.Things.SpecialFishes.ElectricEel>("ElectricEel", At);
+        Load("River map");
+        var eel = SpawnPlayer<ElectricEel>("ElectricEel", At);
         var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0.4f, 0, 0));
         GameLoop.Run(0.5f);
         PressAction2();
         GameLoop.Run(1f);
 
-        Assert.True(eel.ActiveCooldown > 0.5f, "cd");
-        Assert.True(eel.PassiveValue < 0.5f, "pv " + eel.PassiveValue);
+        Assert.True(eel.ActiveCooldown > 0.5f);
+        Assert.True(eel.PassiveValue < 0.5f);
         Assert.True(prey.Health < prey.MaxHealth);
         Assert.True(prey.Stunned);
     }
 
     [Fact]
+    public void DrainedEelCannotShock()
+    {
+        Load("River map");
+        var eel = SpawnPlayer<ElectricEel>("ElectricEel", At);
+        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0.4f, 0, 0));
+        GameLoop.Run(0.5f);
+        eel.PassiveValue = 0.1f;
+        PressAction2();
+        GameLoop.Run(0.3f);
+
+        Assert.Equal(0f, eel.ActiveCooldown);
+        Assert.Equal(prey.MaxHealth, prey.Health);
+        Assert.False(eel.ElectirictyParticleSystem.activeSelf);
+    }
+
+    [Fact]
     public void FuguInflatesOnAction2AndItsSpikesPoisonWhatTouchesIt()
     {
-        LoadMap();
-        var fugu = SpawnPlayer<Assets.Code.GameLogic.Things.SpecialFishes.Fugu>("Fugu", At);
+        Load("River map");
+        var fugu = SpawnPlayer<Fugu>("Fugu", At);
         var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0.32f, 0, 0));
         GameLoop.Step();
         var size = fugu.Scale;
@@ -65,9 +82,43 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
+    public void FuguInflatesByItselfWhenHit()
+    {
+        Load("River map");
+        var fugu = Spawn<Fugu>("Fugu", At);
+        var biter = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
+        GameLoop.Step();
+        var size = fugu.Scale;
+        biter.DealDamage(fugu, 0.01f);
+        GameLoop.Step();
+
+        Assert.True(fugu.ActiveCooldown > 9f);
+        Assert.True(fugu.Scale > 1.9f * size);
+    }
+
+    [Fact]
+    public void SquidTentaclesGrabAndHoldThePreyInFront()
+    {
+        Load("River map");
+        var squid = SpawnPlayer<Squid>("Squid", At);
+        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 0.3f));
+        GameLoop.Step();
+        var bite = Key(Controls.Setting.Action1);
+        Input.Hold(bite);
+        GameLoop.Run(0.5f);
+        Input.Release(bite);
+        GameLoop.Run(1.5f);
+
+        Assert.Same(prey, squid.BittenInto);
+        Assert.Same(prey.rigidbody, squid._joint.connectedBody);
+        Assert.Contains(squid, prey.Bitten);
+        Assert.True(prey.Health < prey.MaxHealth);
+    }
+
+    [Fact]
     public void CuttlefishInkHidesItForFiveSeconds()
     {
-        LoadMap();
+        Load("River map");
         var cuttle = SpawnPlayer<LivingEntity>("CuttleFish", At);
         GameLoop.Step();
         PressAction2();
@@ -81,47 +132,11 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void DolphinSonarStunsSmallFishAheadAfterItsCharge()
-    {
-        LoadMap();
-        var dolphin = SpawnPlayer<LivingEntity>("Dolphin", At);
-        dolphin.Scale = 1f;
-        GameLoop.Step();
-        PressAction2();
-        GameLoop.Run(2.6f);
-        Assert.True(dolphin.ActiveCooldown > 9f);
-        var prey = Spawn<LivingEntity>("Fish", dolphin.transform.TransformPoint(new Vector3(0, 0, 2)));
-        GameLoop.Run(0.4f);
-
-        Assert.True(prey.Stunned);
-        Assert.NotNull(prey.transform.Find("StunGFX"));
-    }
-
-    [Fact]
-    public void SquidTentaclesGrabAndHoldThePreyInFront()
-    {
-        LoadMap();
-        var squid = SpawnPlayer<Assets.Code.GameLogic.Things.SpecialFishes.Squid>("Squid", At);
-        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 0.3f));
-        GameLoop.Step();
-        var bite = (KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Action1);
-        Input.Hold(bite);
-        GameLoop.Run(0.5f);
-        Input.Release(bite);
-        GameLoop.Run(1.5f);
-
-        Assert.Same(prey, squid.BittenInto);
-        Assert.Same(prey.rigidbody, squid._joint.connectedBody);
-        Assert.Contains(squid, prey.Bitten);
-        Assert.True(prey.Health < prey.MaxHealth);
-    }
-
-    [Fact]
     public void AnglerfishCharmedBySwimmingFadesIntoCamouflageWhenItRests()
     {
-        LoadMap();
-        var angler = SpawnPlayer<Assets.Code.GameLogic.Things.SpecialFishes.AnglerFish>("AnglerFish", At);
-        var forward = (KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward);
+        Load("River map");
+        var angler = SpawnPlayer<AnglerFish>("AnglerFish", At);
+        var forward = Key(Controls.Setting.Forward);
         Input.Hold(forward);
         GameLoop.Run(4f);
         Assert.False(angler.Invisible);
@@ -135,178 +150,9 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void CarpFiltersHiddenFoodOnTheBottom()
-    {
-        LoadMap();
-        var bottom = new Vector3(100, -39.5f, 100);
-        var carp = Spawn<Assets.Code.GameLogic.Things.SpecialFishes.Carp>("Carp", bottom);
-        var food = (Assets.Code.Things.Food)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/SwampHiddenFood"), bottom + new Vector3(0, 0, 0.6f), Quaternion.identity);
-        var filtered = false;
-        for (int i = 0; i < 500 && !filtered; i++)
-        {
-            GameLoop.Step();
-            filtered = carp.IsFiltering;
-        }
-
-        Assert.True(filtered);
-        Assert.True(food == null || food.Health < food.MaxHealth);
-    }
-
-    [Fact]
-    public void TurtleHidesInItsShellOnAction2AndScaresOffItsAttacker()
-    {
-        LoadMap();
-        var turtle = SpawnPlayer<Assets.Code.GameLogic.Things.Turtle>("Turtle", At);
-        var open = Spawn<Assets.Code.GameLogic.Things.Turtle>("Turtle", At + new Vector3(5, 0, 0));
-        var biter = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 2));
-        GameLoop.Step();
-        PressAction2();
-        GameLoop.Run(0.2f);
-        Assert.True(turtle.isHidden);
-        float openBefore = open.Health, hiddenBefore = turtle.Health;
-        biter.DealDamage(open, 0.1f);
-        biter.DealDamage(turtle, 0.1f);
-
-        Assert.Equal(LivingEntity.State.Escaping, biter.state);
-        Assert.Same(turtle, biter.TargetToEscape);
-        Assert.Equal(0.3f * (openBefore - open.Health), hiddenBefore - turtle.Health, 5);
-    }
-
-    [Fact]
-    public void TurtleBreathesAtTheSurface()
-    {
-        LoadMap();
-        var turtle = Spawn<Assets.Code.GameLogic.Things.Turtle>("Turtle", At);
-        GameLoop.Run(1f);
-        var air = turtle.PassiveValue;
-        turtle.transform.position = new Vector3(100, ActiveThing.WaterLevel + 0.2f, 100);
-        GameLoop.Run(0.2f);
-
-        Assert.True(air < 1f);
-        Assert.True(turtle.PassiveValue > air);
-    }
-
-    [Fact]
-    public void StingrayTailPoisonsTheFishThatTouchesIt()
-    {
-        LoadMap();
-        var ray = Spawn<LivingEntity>("Stingray", At);
-        var fish = Spawn<LivingEntity>("Fish", At + new Vector3(3, 0, 0));
-        GameLoop.Step();
-        fish.transform.position = ray.transform.TransformPoint(new Vector3(0, 0, -0.8f));
-        GameLoop.Run(0.1f);
-
-        Assert.True(fish.Health < fish.MaxHealth);
-    }
-
-    [Fact]
-    public void KillzoneKillsNpcsThatEnterButSparesThePlayer()
-    {
-        LoadMap();
-        var zone = new GameObject("Killzone");
-        zone.transform.position = At + new Vector3(10, 0, 0);
-        zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.AddComponent<Killzone>();
-        var player = SpawnPlayer<LivingEntity>("Fish", At);
-        var npc = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
-        GameLoop.Step();
-        player.transform.position = npc.transform.position = zone.transform.position;
-        GameLoop.Run(0.1f);
-
-        Assert.True(npc.Dead);
-        Assert.False(player.Dead);
-        Assert.Equal(player.MaxHealth, player.Health);
-    }
-
-    [Fact]
-    public void TideRaisesTheWaterLevelOverItsPeriod()
-    {
-        LoadMap();
-        var water = Assets.Code.GameLogic.Things.Water.WaterLevel.Instance;
-        water.LevelOverTime = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 4));
-        water.Period = 4;
-        var fish = Spawn<LivingEntity>("Fish", new Vector3(100, 1, 100));
-        var start = ActiveThing.WaterLevel;
-        GameLoop.Run(2f);
-
-        Assert.InRange(ActiveThing.WaterLevel - start, 1.5f, 2.5f);
-        Assert.False(fish.IsAboveWaterLevel);
-    }
-
-    [Fact]
-    public void CurrentPushesWhatFloatsInsideAlongItsAxis()
-    {
-        LoadMap();
-        var current = new GameObject("Flow");
-        current.transform.position = At;
-        var tube = current.AddComponent<CapsuleCollider>();
-        tube.isTrigger = true;
-        tube.radius = 3;
-        tube.height = 20;
-        tube.direction = 2;
-        var flow = current.AddComponent<Assets.Code.GameLogic.Maps.Flow>();
-        flow.p = flow.p2 = flow.p3 = new GameObject("Particles").AddComponent<ParticleSystem>();
-        var food = (ActiveThing)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/Bumph"), At, Quaternion.identity);
-        GameLoop.Run(1f);
-
-        Assert.True(food.transform.position.z - At.z > 1f);
-    }
-
-    [Fact]
-    public void SalmonMigrationSteersTheSalmonInReachAndLosesTheOnesTooFar()
-    {
-        LoadMap();
-        var route = new GameObject("Migration");
-        route.transform.position = At + new Vector3(0, 0, 15);
-        route.AddComponent<BezierSpline>().points = new[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-        route.AddComponent<NPCMigration>().Bezier = route.GetComponent<BezierSpline>();
-        var near = Spawn<LivingEntity>("Salmon", At);
-        var far = Spawn<LivingEntity>("Salmon", At - new Vector3(0, 0, 30));
-        GameLoop.Run(0.5f);
-
-        Assert.False(near.IsLostFromMigration);
-        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, route.transform.position - near.Position) < 30f);
-        Assert.True(far.IsLostFromMigration);
-    }
-
-    [Fact]
-    public void SprintingPlayerFishBurstsBubblesThatDieDown()
-    {
-        LoadMap();
-        var fish = SpawnPlayer<LivingEntity>("Fish", At);
-        GameLoop.Run(1.5f);
-        Input.Hold((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Forward));
-        GameLoop.Step();
-        Input.Press((KeyCode)Monosingleton<Controls>.Instance.Get(Controls.Setting.Sprint));
-        GameLoop.Run(0.1f);
-        var bubbles = fish.SprintRender.PS;
-
-        Assert.True(fish.HighDetail);
-        Assert.True(bubbles.emission.enabled);
-        Assert.True(bubbles.GetComponent<ParticleSystemRenderer>().enabled);
-        GameLoop.Run(4f);
-        Assert.False(bubbles.emission.enabled);
-        Assert.False(bubbles.GetComponent<ParticleSystemRenderer>().enabled);
-    }
-
-    [Fact]
-    public void FarCreaturesSwapToTheirLowDetailModel()
-    {
-        LoadMap();
-        var player = SpawnPlayer<LivingEntity>("Fish", At);
-        var far = Spawn<LivingEntity>("Fish", At + new Vector3(40, 0, 0));
-        GameLoop.Run(3f);
-
-        Assert.True(player.HighDetail);
-        Assert.False(far.HighDetail);
-        Assert.False(far.GetDetailRenderers[0].gameObject.activeSelf);
-        Assert.True(far.GetDetailRenderers[1].gameObject.activeSelf);
-    }
-
-    [Fact]
     public void TrilobiteBuriesItselfInSandButNotOnOtherGround()
     {
-        LoadMap();
+        Load("River map");
         var terrain = Object.FindObjectsOfType<TerrainUtilities>()[0];
         terrain.gameObject.layer = 8;
         var ground = terrain.gameObject.AddComponent<BoxCollider>();
@@ -322,59 +168,9 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void DrainedEelCannotShock()
-    {
-        LoadMap();
-        var eel = SpawnPlayer<Assets.Code.GameLogic.Things.SpecialFishes.ElectricEel>("ElectricEel", At);
-        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0.4f, 0, 0));
-        GameLoop.Run(0.5f);
-        eel.PassiveValue = 0.1f;
-        PressAction2();
-        GameLoop.Run(0.3f);
-
-        Assert.Equal(0f, eel.ActiveCooldown);
-        Assert.Equal(prey.MaxHealth, prey.Health);
-        Assert.False(eel.ElectirictyParticleSystem.activeSelf);
-    }
-
-    [Fact]
-    public void FuguInflatesByItselfWhenHit()
-    {
-        LoadMap();
-        var fugu = Spawn<Assets.Code.GameLogic.Things.SpecialFishes.Fugu>("Fugu", At);
-        var biter = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
-        GameLoop.Step();
-        var size = fugu.Scale;
-        biter.DealDamage(fugu, 0.01f);
-        GameLoop.Step();
-
-        Assert.True(fugu.ActiveCooldown > 9f);
-        Assert.True(fugu.Scale > 1.9f * size);
-    }
-
-    [Fact]
-    public void KillzoneWithATeleportMovesTheNpcInsteadOfKillingIt()
-    {
-        LoadMap();
-        var exit = new GameObject("Exit");
-        exit.transform.position = At + new Vector3(-20, 0, 0);
-        var zone = new GameObject("Killzone");
-        zone.transform.position = At + new Vector3(10, 0, 0);
-        zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.AddComponent<Killzone>().Teleport = exit.transform;
-        var npc = Spawn<LivingEntity>("Fish", At);
-        GameLoop.Step();
-        npc.transform.position = zone.transform.position;
-        GameLoop.Step();
-
-        Assert.False(npc.Dead);
-        Assert.True(Vector3.Distance(exit.transform.position, npc.transform.position) < 1f);
-    }
-
-    [Fact]
     public void HammerheadRadarMarksWoundedCreaturesAndSpreads()
     {
-        LoadMap();
+        Load("River map");
         var shark = SpawnPlayer<LivingEntity>("HammerheadShark", At);
         var healthy = Spawn<LivingEntity>("Fish", At + new Vector3(4, 0, 0));
         var wounded = Spawn<LivingEntity>("Fish", At + new Vector3(-4, 0, 0));
@@ -392,11 +188,94 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
+    public void DolphinSonarStunsSmallFishAheadAfterItsCharge()
+    {
+        Load("River map");
+        var dolphin = SpawnPlayer<LivingEntity>("Dolphin", At);
+        dolphin.Scale = 1f;
+        GameLoop.Step();
+        PressAction2();
+        GameLoop.Run(2.6f);
+        Assert.True(dolphin.ActiveCooldown > 9f);
+        var prey = Spawn<LivingEntity>("Fish", dolphin.transform.TransformPoint(new Vector3(0, 0, 2)));
+        GameLoop.Run(0.4f);
+
+        Assert.True(prey.Stunned);
+        Assert.NotNull(prey.transform.Find("StunGFX"));
+    }
+
+    [Fact]
+    public void DolphinRaceKeysRecolourEveryDolphin()
+    {
+        Load("River map");
+        var dolphin = SpawnPlayer<Dolphin>("Dolphin", At);
+        GameLoop.Step();
+        Input.Press(KeyCode.Alpha2);
+        GameLoop.Run(1.5f);
+
+        Assert.Equal(Dolphin.Race.Heaviside, Dolphin.WorldwideRace);
+        Assert.Equal(Color.green, MaterialManager.Instance.DolphinMaterial.GetColor("_Color"));
+        Assert.Equal(100f, dolphin.SkinnedMeshRenderer.GetBlendShapeWeight(1));
+    }
+
+    [Fact]
+    public void CarpFiltersHiddenFoodOnTheBottom()
+    {
+        Load("River map");
+        var bottom = new Vector3(100, -39.5f, 100);
+        var carp = Spawn<Carp>("Carp", bottom);
+        var food = (Assets.Code.Things.Food)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/SwampHiddenFood"), bottom + new Vector3(0, 0, 0.6f), Quaternion.identity);
+        var filtered = false;
+        for (int i = 0; i < 500 && !filtered; i++)
+        {
+            GameLoop.Step();
+            filtered = carp.IsFiltering;
+        }
+
+        Assert.True(filtered);
+        Assert.True(food == null || food.Health < food.MaxHealth);
+    }
+
+    [Fact]
+    public void TurtleHidesInItsShellOnAction2AndScaresOffItsAttacker()
+    {
+        Load("River map");
+        var turtle = SpawnPlayer<Turtle>("Turtle", At);
+        var open = Spawn<Turtle>("Turtle", At + new Vector3(5, 0, 0));
+        var biter = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 2));
+        GameLoop.Step();
+        PressAction2();
+        GameLoop.Run(0.2f);
+        Assert.True(turtle.isHidden);
+        float openBefore = open.Health, hiddenBefore = turtle.Health;
+        biter.DealDamage(open, 0.1f);
+        biter.DealDamage(turtle, 0.1f);
+
+        Assert.Equal(LivingEntity.State.Escaping, biter.state);
+        Assert.Same(turtle, biter.TargetToEscape);
+        Assert.Equal(0.3f * (openBefore - open.Health), hiddenBefore - turtle.Health, 5);
+    }
+
+    [Fact]
+    public void TurtleBreathesAtTheSurface()
+    {
+        Load("River map");
+        var turtle = Spawn<Turtle>("Turtle", At);
+        GameLoop.Run(1f);
+        var air = turtle.PassiveValue;
+        turtle.transform.position = new Vector3(100, ActiveThing.WaterLevel + 0.2f, 100);
+        GameLoop.Run(0.2f);
+
+        Assert.True(air < 1f);
+        Assert.True(turtle.PassiveValue > air);
+    }
+
+    [Fact]
     public void SealOutOfAirLosesHealthUntilItBreathesAtTheSurface()
     {
-        LoadMap();
+        Load("River map");
         var seal = SpawnPlayer<LivingEntity>("Seal", At);
-        var lungs = seal.GetComponent<Assets.Code.GameLogic.Things.SpecialFishes.AirBreathing>();
+        var lungs = seal.GetComponent<AirBreathing>();
         GameLoop.Run(0.5f);
         lungs.Oxygen = 0.001f;
         GameLoop.Run(0.5f);
@@ -408,5 +287,141 @@ public class MechanicsTests : GameTest
         }
 
         Assert.True(lungs.Oxygen > 0.9f);
+    }
+
+    [Fact]
+    public void StingrayTailPoisonsTheFishThatTouchesIt()
+    {
+        Load("River map");
+        var ray = Spawn<LivingEntity>("Stingray", At);
+        var fish = Spawn<LivingEntity>("Fish", At + new Vector3(3, 0, 0));
+        GameLoop.Step();
+        fish.transform.position = ray.transform.TransformPoint(new Vector3(0, 0, -0.8f));
+        GameLoop.Run(0.1f);
+
+        Assert.True(fish.Health < fish.MaxHealth);
+    }
+
+    [Fact]
+    public void KillzoneKillsNpcsThatEnterButSparesThePlayer()
+    {
+        Load("River map");
+        var zone = new GameObject("Killzone");
+        zone.transform.position = At + new Vector3(10, 0, 0);
+        zone.AddComponent<BoxCollider>().isTrigger = true;
+        zone.AddComponent<Killzone>();
+        var player = SpawnPlayer<LivingEntity>("Fish", At);
+        var npc = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
+        GameLoop.Step();
+        player.transform.position = npc.transform.position = zone.transform.position;
+        GameLoop.Run(0.1f);
+
+        Assert.True(npc.Dead);
+        Assert.False(player.Dead);
+        Assert.Equal(player.MaxHealth, player.Health);
+    }
+
+    [Fact]
+    public void KillzoneWithATeleportMovesTheNpcInsteadOfKillingIt()
+    {
+        Load("River map");
+        var exit = new GameObject("Exit");
+        exit.transform.position = At + new Vector3(-20, 0, 0);
+        var zone = new GameObject("Killzone");
+        zone.transform.position = At + new Vector3(10, 0, 0);
+        zone.AddComponent<BoxCollider>().isTrigger = true;
+        zone.AddComponent<Killzone>().Teleport = exit.transform;
+        var npc = Spawn<LivingEntity>("Fish", At);
+        GameLoop.Step();
+        npc.transform.position = zone.transform.position;
+        GameLoop.Step();
+
+        Assert.False(npc.Dead);
+        Assert.True(Vector3.Distance(exit.transform.position, npc.transform.position) < 1f);
+    }
+
+    [Fact]
+    public void CurrentPushesWhatFloatsInsideAlongItsAxis()
+    {
+        Load("River map");
+        var current = new GameObject("Flow");
+        current.transform.position = At;
+        var tube = current.AddComponent<CapsuleCollider>();
+        tube.isTrigger = true;
+        tube.radius = 3;
+        tube.height = 20;
+        tube.direction = 2;
+        var flow = current.AddComponent<Assets.Code.GameLogic.Maps.Flow>();
+        flow.p = flow.p2 = flow.p3 = new GameObject("Particles").AddComponent<ParticleSystem>();
+        var food = (ActiveThing)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/Bumph"), At, Quaternion.identity);
+        GameLoop.Run(1f);
+
+        Assert.True(food.transform.position.z - At.z > 1f);
+    }
+
+    [Fact]
+    public void TideRaisesTheWaterLevelOverItsPeriod()
+    {
+        Load("River map");
+        var water = Assets.Code.GameLogic.Things.Water.WaterLevel.Instance;
+        water.LevelOverTime = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 4));
+        water.Period = 4;
+        var fish = Spawn<LivingEntity>("Fish", new Vector3(100, 1, 100));
+        var start = ActiveThing.WaterLevel;
+        GameLoop.Run(2f);
+
+        Assert.InRange(ActiveThing.WaterLevel - start, 1.5f, 2.5f);
+        Assert.False(fish.IsAboveWaterLevel);
+    }
+
+    [Fact]
+    public void SalmonMigrationSteersTheSalmonInReachAndLosesTheOnesTooFar()
+    {
+        Load("River map");
+        var route = new GameObject("Migration");
+        route.transform.position = At + new Vector3(0, 0, 15);
+        route.AddComponent<BezierSpline>().points = new[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
+        route.AddComponent<NPCMigration>().Bezier = route.GetComponent<BezierSpline>();
+        var near = Spawn<LivingEntity>("Salmon", At);
+        var far = Spawn<LivingEntity>("Salmon", At - new Vector3(0, 0, 30));
+        GameLoop.Run(0.5f);
+
+        Assert.False(near.IsLostFromMigration);
+        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, route.transform.position - near.Position) < 30f);
+        Assert.True(far.IsLostFromMigration);
+    }
+
+    [Fact]
+    public void SprintingPlayerFishBurstsBubblesThatDieDown()
+    {
+        Load("River map");
+        var fish = SpawnPlayer<LivingEntity>("Fish", At);
+        GameLoop.Run(1.5f);
+        Input.Hold(Key(Controls.Setting.Forward));
+        GameLoop.Step();
+        Input.Press(Key(Controls.Setting.Sprint));
+        GameLoop.Run(0.1f);
+        var bubbles = fish.SprintRender.PS;
+
+        Assert.True(fish.HighDetail);
+        Assert.True(bubbles.emission.enabled);
+        Assert.True(bubbles.GetComponent<ParticleSystemRenderer>().enabled);
+        GameLoop.Run(4f);
+        Assert.False(bubbles.emission.enabled);
+        Assert.False(bubbles.GetComponent<ParticleSystemRenderer>().enabled);
+    }
+
+    [Fact]
+    public void FarCreaturesSwapToTheirLowDetailModel()
+    {
+        Load("River map");
+        var player = SpawnPlayer<LivingEntity>("Fish", At);
+        var far = Spawn<LivingEntity>("Fish", At + new Vector3(40, 0, 0));
+        GameLoop.Run(3f);
+
+        Assert.True(player.HighDetail);
+        Assert.False(far.HighDetail);
+        Assert.False(far.GetDetailRenderers[0].gameObject.activeSelf);
+        Assert.True(far.GetDetailRenderers[1].gameObject.activeSelf);
     }
 }

@@ -254,6 +254,18 @@ public class ModeTests : GameTest
         GameLoop.Run(0.5f);
         Assert.Equal(1, MyQuest.EggsLaid);
         Assert.Contains(Object.FindObjectsOfType<EggSphere>(), e => e.IsPlayersEgg);
+
+        // The egg hatches by itself; Q then makes the babies stay, and again follow.
+        for (int i = 0; i < 120 && MyQuest.BabiesAlive == 0; i++) GameLoop.Run(0.5f);
+        Assert.Equal(1, MyQuest.EggsHatched);
+        var young = Object.FindObjectsOfType<Assets.Code.GameLogic.Things.SpecialFishes.Baby>().Single(b => b.IsPlayersBaby == adult);
+        Input.Press(KeyCode.Q);
+        GameLoop.Run(0.1f);
+        Assert.True(young.StayAtHome);
+        Assert.Contains(Object.FindObjectsOfType<tk2dTextMesh>(), t => t.text == "Stay");
+        Input.Press(KeyCode.Q);
+        GameLoop.Run(0.1f);
+        Assert.False(young.StayAtHome);
     }
 
     [Fact]

@@ -24,6 +24,7 @@ public class NetTests : GameTest
     {
         SteamUserStats.Achievements.Clear();
         PlayerCurrency.UsedCheat = PlayerCurrency.CheatsAllowed = false;
+        FishSelectButton.SkinId = -1;
     }
 
     static void Click(string name)
