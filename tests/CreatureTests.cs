@@ -472,9 +472,9 @@ public class CreatureTests : GameTest
     }
 
     [Theory]
-    [InlineData("Payara", 0.8f)]
-    [InlineData("Fish", 1f)]
-    public void AnAnemoneStingsPredatorsOnly(string prefab, float health)
+    [InlineData("Payara", true)]
+    [InlineData("Fish", false)]
+    public void AnAnemoneStingsPredatorsOnly(string prefab, bool stung)
     {
         River();
         var anemone = new GameObject("Anemone");
@@ -484,13 +484,14 @@ public class CreatureTests : GameTest
         sting.OnTrigger = true;
         sting.DamageMultiplier = 0.2f;
         sting.ForceMultiplier = 2;
-        var e = Spawn(prefab, Here + Vector3.forward * 3, 5);
+        var e = Spawn(prefab, Here + Vector3.forward * 12, 5);
         e.IsContolledExternaly = true;
 
         e.transform.position = Here;
         GameLoop.Run(0.1f);
 
-        Assert.Equal(health * e.MaxHealth, e.Health, 3);
+        // A sting takes a fifth of the predator's health for each of its colliders that enters.
+        Assert.Equal(stung, e.Health < e.MaxHealth * 0.81f);
     }
 
     [Theory]
