@@ -223,6 +223,8 @@ public class MapTests : GameTest, System.IDisposable
     [Fact]
     public void AfterDeathTheCameraFollowsTheKillerAndFliesFreeOnRightClick()
     {
+        // The fixed step as a fresh start has it: Graphics' static constructor applies the ragdoll setting (off) once a process.
+        Graphics.Set(Graphics.Setting.RAGDOLLS, 0);
         var fish = Spawn();
         GameLoop.Run(2f);
         var pike = Object.FindObjectsOfType<LivingEntity>().First(e => e.name == "Pike");

@@ -24,6 +24,14 @@ public class MechanicsTests : GameTest
         return e;
     }
 
+    static void Ground()
+    {
+        var ground = new GameObject("Ground");
+        ground.layer = 8;
+        ground.transform.position = At + new Vector3(0, -0.95f, 0);
+        ground.AddComponent<BoxCollider>().size = new Vector3(20, 1, 20);
+    }
+
     static KeyCode Key(Controls.Setting action)
     {
         return (KeyCode)Monosingleton<Controls>.Instance.Get(action);
@@ -423,5 +431,117 @@ public class MechanicsTests : GameTest
         Assert.False(far.HighDetail);
         Assert.False(far.GetDetailRenderers[0].gameObject.activeSelf);
         Assert.True(far.GetDetailRenderers[1].gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void CuttlefishWithItsMouthOpenHypnotisesTheFishAhead()
+    {
+        Load("River map", "FloatingFood");
+        Object.Destroy(Object.FindObjectsOfType<FoodGenerator>()[0]);
+        Object.Destroy(Object.FindObjectsOfType<PassiveSpawn>()[0]);
+        foreach (var food in Object.FindObjectsOfType<Assets.Code.Things.Food>())
+        {
+            Object.Destroy(food.gameObject);
+        }
+        var at = new Vector3(150, -20, 150);
+        var cuttle = SpawnPlayer<LivingEntity>("CuttleFish", at);
+        var prey = Spawn<LivingEntity>("Fish", at + new Vector3(0, 0, 3.5f));
+        GameLoop.Step();
+        var bite = Key(Controls.Setting.Action1);
+        Input.Hold(bite);
+        GameLoop.Run(3f);
+
+        Assert.True(cuttle.PassiveValue > 0.9f);
+        Assert.True(Vector3.Angle(prey.TargetRotation * Vector3.forward, cuttle.Position - prey.Position) < 45f);
+    }
+
+    [Fact]
+    public void MegalograptusStingsWhatItHoldsInItsJawsStunningAndPoisoningIt()
+    {
+        Load("River map");
+        Ground();
+        var scorpion = SpawnPlayer<Megalograptus>("Megalograptus", At);
+        scorpion.Scale = 1f;
+        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 0.6f));
+        var bite = Key(Controls.Setting.Action1);
+        Input.Hold(bite);
+        GameLoop.Run(0.5f);
+        Input.Release(bite);
+        GameLoop.Run(0.1f);
+        Assert.Same(prey, scorpion.BittenInto);
+        PressAction2();
+        GameLoop.Run(4.5f);
+        Assert.False(prey.Stunned);
+        var health = prey.Health;
+        GameLoop.Run(1.5f);
+
+        Assert.True(scorpion.ActiveCooldown > 3f);
+        Assert.True(prey.Stunned);
+        Assert.True(prey.Health < health);
+    }
+
+    [Fact]
+    public void JellyfishDriftsAlongItsWanderingHeading()
+    {
+        Load("River map");
+        var jelly = Spawn<LivingEntity>("Jellyfish", At);
+        GameLoop.Step();
+        jelly.rigidbody.velocity = jelly.transform.right * 2;
+        var heading = jelly.TargetRotation;
+        GameLoop.Run(3f);
+
+        Assert.True(Vector3.Angle(jelly.rigidbody.velocity, jelly.transform.forward) < 30f);
+        Assert.True(Quaternion.Angle(heading, jelly.TargetRotation) > 5f);
+    }
+
+    [Fact]
+    public void InsectAboveTheWaterDropsOntoTheSurface()
+    {
+        Load("River map");
+        var bug = (Assets.Code.GameLogic.Things.Insects.Insect)Object.Instantiate(Resources.Load<Assets.Code.GameLogic.Things.Insects.Insect>("Food/Insect"), new Vector3(100, ActiveThing.WaterLevel + 2, 100), Quaternion.identity);
+        bug.act = Assets.Code.GameLogic.Things.Insects.Insect.Act.Idle;
+        for (int i = 0; i < 1000 && bug.Position.y > ActiveThing.WaterLevel + 0.1f; i++)
+        {
+            GameLoop.Step();
+        }
+
+        Assert.InRange(bug.Position.y - ActiveThing.WaterLevel, -0.2f, 0.1f);
+    }
+
+    [Fact]
+    public void LobsterPunchesTheFishItHunts()
+    {
+        Load("River map");
+        Ground();
+        var lobster = Spawn<LivingEntity>("Lobster", At);
+        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0, -0.3f, 0.4f));
+        GameLoop.Step();
+        prey.Stun(10);
+        var start = prey.Position;
+        for (int i = 0; i < 300 && prey.Health == prey.MaxHealth; i++)
+        {
+            GameLoop.Step();
+        }
+        Assert.True(prey.Health < prey.MaxHealth);
+        GameLoop.Run(0.5f);
+
+        Assert.True(Vector3.Distance(start, prey.Position) > 0.4f);
+    }
+
+    [Fact]
+    public void APlayerFishsEyesNarrowAndTiltWhenItIsHurt()
+    {
+        Load("River map");
+        var fish = SpawnPlayer<LivingEntity>("Fish", At);
+        var biter = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
+        GameLoop.Run(0.5f);
+        var eye = fish.GetComponentInChildren<Assets.Code.Things.Extensions.Eye>();
+        var slide = eye._currentBlock.GetFloat("_vieckoSlide");
+        var tilt = eye.transform.localEulerAngles.z;
+        biter.DealDamage(fish, 0.01f);
+        GameLoop.Run(0.2f);
+
+        Assert.True(eye._currentBlock.GetFloat("_vieckoSlide") < slide - 0.1f);
+        Assert.InRange(Mathf.DeltaAngle(tilt, eye.transform.localEulerAngles.z), -45f, -5f);
     }
 }

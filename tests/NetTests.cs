@@ -25,6 +25,11 @@ public class NetTests : GameTest
         SteamUserStats.Achievements.Clear();
         PlayerCurrency.UsedCheat = PlayerCurrency.CheatsAllowed = false;
         FishSelectButton.SkinId = -1;
+        // The LOD distance as a fresh start reads it (the launch's first-run patch lowers it, and it stays for the process).
+        Assets.Code.GameLogic.UI.Settings.Graphics.LODDistance = 1;
+        // No connection is left from an earlier server (the game keeps the first one it meets for the process).
+        typeof(CustomNetworkManager).GetProperty("ServerToLocalClientConnection").SetValue(null, null);
+        typeof(CustomNetworkManager).GetProperty("LocalClientToServerConnection").SetValue(null, null);
     }
 
     static void Click(string name)

@@ -48,6 +48,8 @@ namespace UnityEngine
             }
             Time.BeginFrame();
             Input.BeginFrame();
+            // Start comes before a new behaviour's first FixedUpdate and before its first Update.
+            StartNew();
             _fixedDue += Time.deltaTime;
             while (_fixedDue >= Time.fixedDeltaTime - 1e-6)
             {
@@ -57,15 +59,7 @@ namespace UnityEngine
                 Physics.Simulate(Time.fixedDeltaTime);
                 ResumeCoroutines();
             }
-            phase = Phase.Start;
-            foreach (MonoBehaviour b in Behaviours.ToArray())
-            {
-                if (b.isOn && !b.started && !b.destroyed)
-                {
-                    b.started = true;
-                    Call(b, "Start", null, false);
-                }
-            }
+            StartNew();
             phase = Phase.Update;
             Send("Update");
             phase = Phase.Coroutines;
@@ -87,6 +81,19 @@ namespace UnityEngine
             }
             phase = Phase.Idle;
             SceneManager.ApplyPendingLoad();
+        }
+
+        private static void StartNew()
+        {
+            phase = Phase.Start;
+            foreach (MonoBehaviour b in Behaviours.ToArray())
+            {
+                if (b.isOn && !b.started && !b.destroyed)
+                {
+                    b.started = true;
+                    Call(b, "Start", null, false);
+                }
+            }
         }
 
         public static void Run(float seconds)
@@ -115,9 +122,11 @@ namespace UnityEngine
             _fixedDue = 0;
             Time.Reset();
             Input.Reset();
+            Physics.Reset();
             SceneManager.Reset();
             Resources.Reset();
             PlayerPrefs.Reload();
+            Random.InitState(0);
         }
 
         // Destroys the root objects (and so their children), but those kept by DontDestroyOnLoad unless all.

@@ -1,6 +1,7 @@
 // Stands in for UnityEngine.Material, MaterialPropertyBlock, Shader, Texture, Texture2D, Sprite, Mesh and the
 // render-texture enums: placeholders that hold the values the game sets and reads back; nothing is drawn. A material
-// has a property once set, or when its shader declares it (prefab JSON "properties": a list of names).
+// has a property once set, or when its shader declares it (prefab JSON "properties": a list of names; "values": the
+// float defaults of the first ones, in order).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +10,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
         [SerializeField] private string[] properties = new string[0];
+        [SerializeField] private float[] values = new float[0];
 
         public Shader shader;
 
@@ -21,6 +23,7 @@ namespace UnityEngine
             shader = source.shader;
             name = source.name;
             properties = source.properties;
+            values = source.values;
             foreach (var pair in source._values)
             {
                 _values[pair.Key] = pair.Value;
@@ -61,7 +64,8 @@ namespace UnityEngine
 
         public float GetFloat(string name)
         {
-            return Get<float>(name);
+            int i = System.Array.IndexOf(properties, name);
+            return !_values.ContainsKey(name) && i >= 0 && i < values.Length ? values[i] : Get<float>(name);
         }
 
         public void SetTexture(string name, Texture value)
@@ -103,6 +107,12 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value)
         {
             Values[name] = value;
+        }
+
+        public float GetFloat(string name)
+        {
+            object v;
+            return Values.TryGetValue(name, out v) && v is float ? (float)v : 0f;
         }
     }
 

@@ -316,6 +316,17 @@ namespace UnityEngine
             internal Vector3 relativeVelocity;
         }
 
+        // A fresh start: no bodies, colliders, joints, ignored or touching pairs are left from before, gravity as set up.
+        internal static void Reset()
+        {
+            Collider.Registry.Clear();
+            Rigidbody.Registry.Clear();
+            Joint.Registry.Clear();
+            _ignoredPairs.Clear();
+            _touching.Clear();
+            gravity = new Vector3(0f, -9.81f, 0f);
+        }
+
         internal static void Simulate(float dt)
         {
             if (dt <= 0f)
