@@ -14,6 +14,10 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        // The game loads its Graphics settings once a process (a static constructor that also sets Time.fixedDeltaTime):
+        // load them before the reset, so that the first test starts as every later one does.
+        Program.Boot();
+        System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Assets.Code.GameLogic.UI.Settings.Graphics).TypeHandle);
         GameLoop.Reset();
         Program.Boot();
     }

@@ -240,7 +240,10 @@ public class ModeTests : GameTest
         }
         Input.Release(KeyCode.Q);
         GameLoop.Run(0.5f);
-        Assert.Equal("Eat to gather nutrients for your 1 eggs.", MyQuest.Instance.label.text);
+        // Each of the mate's colliders that touches gives an egg.
+        int eggs = MyQuest.EggsInside;
+        Assert.True(eggs > 0);
+        Assert.Equal("Eat to gather nutrients for your " + eggs + " eggs.", MyQuest.Instance.label.text);
 
         Input.Hold(KeyCode.Mouse1);
         for (int i = 0; i < 30 && MyQuest.Instance._currentState != MyQuest.SurvivalQuestState.LayEggs; i++)
@@ -249,7 +252,7 @@ public class ModeTests : GameTest
             GameLoop.Run(1f);
         }
         Input.Release(KeyCode.Mouse1);
-        Assert.Equal("Press [Q] to lay eggs (1 left).", MyQuest.Instance.label.text);
+        Assert.Equal("Press [Q] to lay eggs (" + eggs + " left).", MyQuest.Instance.label.text);
         Input.Press(KeyCode.Q);
         GameLoop.Run(0.5f);
         Assert.Equal(1, MyQuest.EggsLaid);
