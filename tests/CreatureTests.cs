@@ -407,6 +407,30 @@ public class CreatureTests : GameTest
     }
 
     [Fact]
+    public void ABiteLeavesWoundDecalsOnTheVictimUpToTheirLimit()
+    {
+        River();
+        var me = SpawnPlayer("Fish");
+        var shark = Spawn("Payara", Here, 25);
+        shark.IsContolledExternaly = true;
+        shark.transform.position = me.transform.position - Vector3.forward * (0.5f * shark.Scale + 0.35f);
+        shark.Cast(ThingAction.Type.Bite, true);
+        GameLoop.Run(0.3f);
+        shark.Cast(ThingAction.Type.Bite, false);
+        GameLoop.Run(0.1f);
+        var wounds = (System.Collections.IList)typeof(Assets.Code.GameLogic.Things.Extensions.DecalRenderer)
+            .GetField("m_DecalProjectors", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(me.WoundDecals);
+        Assert.Single(wounds);
+        for (int i = 0; i < 12; i++)
+        {
+            me.WoundDecals.AddProjector(Vector3.forward, me.Position, Vector3.one, Vector3.up);
+        }
+
+        Assert.Equal(10, wounds.Count);
+    }
+
+    [Fact]
     public void PlanctonFeedsTheFishSwimmingThroughItAndThins()
     {
         River();

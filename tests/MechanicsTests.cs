@@ -544,4 +544,48 @@ public class MechanicsTests : GameTest
         Assert.True(eye._currentBlock.GetFloat("_vieckoSlide") < slide - 0.1f);
         Assert.InRange(Mathf.DeltaAngle(tilt, eye.transform.localEulerAngles.z), -45f, -5f);
     }
+
+    [Fact]
+    public void LeechCrawlsToAFishOnTheGroundAndHoldsOnWhileItFeeds()
+    {
+        Load("River map");
+        Ground();
+        var leech = Spawn<Leech>("Leech", At);
+        leech.Scale = 1f;
+        var prey = Spawn<LivingEntity>("Fish", At + new Vector3(0, -0.3f, 1f));
+        GameLoop.Step();
+        prey.Stun(20);
+        for (int i = 0; i < 200 && leech.BittenInto == null; i++)
+        {
+            GameLoop.Step();
+        }
+        Assert.Same(prey, leech.BittenInto);
+        var start = leech.Position;
+        GameLoop.Run(1f);
+
+        Assert.Same(prey, leech.BittenInto);
+        Assert.True(prey.Health < prey.MaxHealth);
+        Assert.True(Vector3.Distance(start, leech.Position) > 1f);
+        Assert.True(Vector3.Distance(prey.Position, leech.Position) < 1.5f);
+    }
+
+    [Fact]
+    public void ATailLagsBehindATurnAndStraightensOnceTheBodyHolds()
+    {
+        Load("River map");
+        var leech = Spawn<Leech>("Leech", At);
+        var tail = leech.GetComponentInChildren<Tail>().transform;
+        GameLoop.Run(0.5f);
+        for (int i = 0; i < 90; i++)
+        {
+            leech.TargetRotation = leech.transform.rotation = Quaternion.Euler(0, Mathf.Min(i, 60) * 3, 0);
+            GameLoop.Step();
+            if (i == 59)
+            {
+                Assert.InRange(Mathf.DeltaAngle(tail.eulerAngles.y, leech.transform.eulerAngles.y), 10f, 45f);
+            }
+        }
+
+        Assert.True(Quaternion.Angle(tail.rotation, leech.transform.rotation) < 5f);
+    }
 }

@@ -1,5 +1,6 @@
-// Stands in for UnityEngine.Animation, AnimationState, AnimationClip, WrapMode and PlayMode. No pose is computed:
-// the states hold what the game sets (speed, weight, layer, mixing transforms) and a state's time runs from
+// Stands in for UnityEngine.Animation, AnimationState, AnimationClip, WrapMode and PlayMode. The clips are blank: while
+// a state plays, each frame between Update and LateUpdate puts the bones of the skinned meshes under the Animation back
+// at the pose they had when first sampled, as a clip writes the bones it animates. The states hold what the game sets (speed, weight, layer, mixing transforms) and a state's time runs from
 // Time.time while it is enabled; a clip that does not loop stops at its end. The states come from the serialized
 // "clips" list (clip names in prefab JSON) and the default "clip" (else the first of "clips"). A clip placeholder lasts
 // "length" seconds (1 s unless its resource says otherwise).
@@ -127,7 +128,9 @@ namespace UnityEngine
     public class Animation : Behaviour, IEnumerable
     {
         [SerializeField] private AnimationClip[] clips = new AnimationClip[0];
+        internal static readonly HashSet<Animation> Registry = new HashSet<Animation>(ReferenceEqualityComparer.Instance);
         [NonSerialized] private List<AnimationState> _states;
+        [NonSerialized] private Dictionary<Transform, Quaternion> _restPose;
 
         [SerializeField] private AnimationClip defaultClip;
 
@@ -232,6 +235,44 @@ namespace UnityEngine
 
         public void Sample()
         {
+            if (_restPose == null)
+            {
+                _restPose = new Dictionary<Transform, Quaternion>();
+                foreach (SkinnedMeshRenderer skin in GetComponentsInChildren<SkinnedMeshRenderer>(true))
+                {
+                    foreach (Transform bone in skin.bones)
+                    {
+                        if (bone != null)
+                        {
+                            _restPose[bone] = bone.localRotation;
+                        }
+                    }
+                }
+            }
+            foreach (var pose in _restPose)
+            {
+                pose.Key.localRotation = pose.Value;
+            }
+        }
+
+        internal override void Refresh()
+        {
+            if (go.live)
+            {
+                Registry.Add(this);
+            }
+        }
+
+        internal static void SampleAll()
+        {
+            Registry.RemoveWhere(a => a.destroyed);
+            foreach (Animation a in new List<Animation>(Registry))
+            {
+                if (a.enabled && a.gameObject.activeInHierarchy && a.isPlaying)
+                {
+                    a.Sample();
+                }
+            }
         }
 
         private bool PlayState(string name, PlayMode mode)

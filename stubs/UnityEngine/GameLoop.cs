@@ -64,6 +64,7 @@ namespace UnityEngine
             Send("Update");
             phase = Phase.Coroutines;
             ResumeCoroutines();
+            Animation.SampleAll();
             phase = Phase.LateUpdate;
             Send("LateUpdate");
             phase = Phase.EndOfFrame;
@@ -116,6 +117,7 @@ namespace UnityEngine
             Behaviours.Clear();
             Coroutines.Clear();
             Destroys.Clear();
+            Animation.Registry.Clear();
             Exceptions.Clear();
             Stopped = false;
             phase = Phase.Idle;
