@@ -1,5 +1,10 @@
 using System;
 using System.IO;
+using Assets.Code.GameLogic.Things;
+using Assets.Code.GameLogic.Things.Foods;
+using Assets.Code.GameLogic.Things.Insects;
+using Assets.Code.GameLogic.UI.Settings;
+using Assets.Code.Things.Foods;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -19,7 +24,19 @@ public abstract class GameTest : IDisposable
         Program.Boot();
         System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(Assets.Code.GameLogic.UI.Settings.Graphics).TypeHandle);
         GameLoop.Reset();
+        ClearStatics();
         Program.Boot();
+    }
+
+    // The game keeps these in statics across scenes: each test starts with them as a fresh process has them.
+    static void ClearStatics()
+    {
+        Assets.Code.LivingEntity.FishAmountList.Clear();
+        Bumph.Amount = Shrimp.Amount = Sugar.Amount = Plancton.Amount = Insect.Amount = PirateCoin.amount = Rum.amount = 0;
+        Assets.Code.UI.Extensions.FishSelectButton.CurrentlySelectedLivingEntity = null;
+        Gameplay.GM = Gameplay.Mode.ALL;
+        Gameplay.Diff = Gameplay.Difficult.Easy;
+        Assets.Code.GameLogic.UI.SpectateButton.IsSpectating = Assets.Code.UI.PlaytimeMenu.STATE = PlayerCurrency.CheatsAllowed = PlayerCurrency.UsedCheat = false;
     }
 
     // Loads a scene as the start does, without the prefabs named in leaveOut (e.g. "OnlineState").

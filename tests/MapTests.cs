@@ -17,30 +17,8 @@ using Xunit;
 using Controls = Assets.Code.UI.Settings.Controls;
 using Graphics = Assets.Code.GameLogic.UI.Settings.Graphics;
 
-public class MapTests : GameTest, System.IDisposable
+public class MapTests : GameTest
 {
-    // The game keeps these in statics across scenes; each test starts and leaves a fresh game.
-    public MapTests()
-    {
-        ClearStatics();
-    }
-
-    void System.IDisposable.Dispose()
-    {
-        Dispose();
-        ClearStatics();
-    }
-
-    static void ClearStatics()
-    {
-        LivingEntity.FishAmountList.Clear();
-        Bumph.Amount = Shrimp.Amount = Sugar.Amount = 0;
-        FishSelectButton.CurrentlySelectedLivingEntity = null;
-        Gameplay.GM = Gameplay.Mode.ALL;
-        Gameplay.Diff = Gameplay.Difficult.Easy;
-        SpectateButton.IsSpectating = PlaytimeMenu.STATE = PlayerCurrency.CheatsAllowed = PlayerCurrency.UsedCheat = false;
-    }
-
     [Fact]
     public void MapCreatesItsSingletonsAndFillsEachSpawnRuleOfTheModeUpToItsCount()
     {
