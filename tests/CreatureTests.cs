@@ -385,8 +385,8 @@ public class CreatureTests : GameTest
         Assert.Same(minion, Object.FindObjectsOfType<EggSphere>().Single().ToHatch);
     }
 
-    [Fact]
-    public void AHardBiteWoundsThePlayerAndTheHudShowsTheBuff()
+    // A level 25 Payara right behind the player's fish bites it once.
+    static LivingEntity BittenByAPayara()
     {
         River();
         var me = SpawnPlayer("Fish");
@@ -398,6 +398,13 @@ public class CreatureTests : GameTest
         GameLoop.Run(0.3f);
         shark.Cast(ThingAction.Type.Bite, false);
         GameLoop.Run(0.4f);
+        return me;
+    }
+
+    [Fact]
+    public void AHardBiteWoundsThePlayerAndTheHudShowsTheBuff()
+    {
+        var me = BittenByAPayara();
 
         Assert.True(me.BuffStack.Contains(typeof(Wounded)));
         Assert.True(me.IsWounded);
@@ -409,15 +416,7 @@ public class CreatureTests : GameTest
     [Fact]
     public void ABiteLeavesWoundDecalsOnTheVictimUpToTheirLimit()
     {
-        River();
-        var me = SpawnPlayer("Fish");
-        var shark = Spawn("Payara", Here, 25);
-        shark.IsContolledExternaly = true;
-        shark.transform.position = me.transform.position - Vector3.forward * (0.5f * shark.Scale + 0.35f);
-        shark.Cast(ThingAction.Type.Bite, true);
-        GameLoop.Run(0.3f);
-        shark.Cast(ThingAction.Type.Bite, false);
-        GameLoop.Run(0.1f);
+        var me = BittenByAPayara();
         var wounds = (System.Collections.IList)typeof(Assets.Code.GameLogic.Things.Extensions.DecalRenderer)
             .GetField("m_DecalProjectors", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
             .GetValue(me.WoundDecals);

@@ -1,9 +1,10 @@
 // Stands in for UnityEngine.Animation, AnimationState, AnimationClip, WrapMode and PlayMode. The clips are blank: while
 // a state plays, each frame between Update and LateUpdate puts the bones of the skinned meshes under the Animation back
-// at the pose they had when first sampled, as a clip writes the bones it animates. The states hold what the game sets (speed, weight, layer, mixing transforms) and a state's time runs from
-// Time.time while it is enabled; a clip that does not loop stops at its end. The states come from the serialized
-// "clips" list (clip names in prefab JSON) and the default "clip" (else the first of "clips"). A clip placeholder lasts
-// "length" seconds (1 s unless its resource says otherwise).
+// at the pose they had when first sampled, as a clip writes the bones it animates. The states hold what the game sets
+// (speed, weight, layer, mixing transforms) and a state's time runs from Time.time while it is enabled; a clip that
+// does not loop stops at its end. The states come from the serialized "clips" list (clip names in prefab JSON) and the
+// default "clip" (else the first of "clips"). A clip placeholder lasts "length" seconds (1 s unless its resource says
+// otherwise).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -266,7 +267,7 @@ namespace UnityEngine
         internal static void SampleAll()
         {
             Registry.RemoveWhere(a => a.destroyed);
-            foreach (Animation a in new List<Animation>(Registry))
+            foreach (Animation a in Registry)
             {
                 if (a.enabled && a.gameObject.activeInHierarchy && a.isPlaying)
                 {
