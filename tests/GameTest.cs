@@ -11,7 +11,7 @@ using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts the engine afresh, with its PlayerPrefs and Settings in a folder of its own.
+// Each test starts the engine afresh, with its PlayerPrefs, Settings and listed matches in a folder of its own.
 public abstract class GameTest : IDisposable
 {
     protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "fishgame-test-" + Guid.NewGuid().ToString("N"));
@@ -19,6 +19,7 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", DataPath);
+        Environment.SetEnvironmentVariable("UNET_MATCHES_PATH", Path.Combine(DataPath, "matches"));
         // The game loads its Graphics settings once a process (a static constructor that also sets Time.fixedDeltaTime):
         // load them before the reset, so that the first test starts as every later one does.
         Program.Boot();

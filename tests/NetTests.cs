@@ -46,6 +46,8 @@ public class NetTests : GameTest
     static void Host()
     {
         Load("MainMenu", "OnlineState");
+        // Any free port: the tests of other checkouts on this machine may be hosting at the same time.
+        NetworkManager.singleton.networkPort = 0;
         Click("MultiplayerButton");
         Click("CreateServerButton");
         GameLoop.Run(0.5f);
@@ -53,7 +55,8 @@ public class NetTests : GameTest
         GameLoop.Run(2f);
     }
 
-    // A client finds the server in the server list, joins it and spawns as a goldfish; returns its own fish.
+    // A client finds the server in the server list, joins it over a loopback socket and spawns as a goldfish; returns
+    // its own fish. The list is shown over the host's map, as one process can't be in its main menu while it hosts.
     static LivingEntity JoinAndSpawn()
     {
         Dialogue.ShowServerList();

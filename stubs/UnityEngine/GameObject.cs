@@ -19,6 +19,8 @@ namespace UnityEngine
         private bool _activeSelf = true;
         internal bool live;
         internal bool dontDestroy;
+        // The Resources path of the prefab this object was loaded or cloned from (a network spawn names it).
+        internal string prefabPath;
 
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";

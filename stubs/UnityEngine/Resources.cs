@@ -71,6 +71,7 @@ namespace UnityEngine
                 }
                 List<KeyValuePair<Component, JsonElement>> pending = new List<KeyValuePair<Component, JsonElement>>();
                 GameObject go = BuildTree(root, null, pending, Path.GetFileName(path));
+                go.prefabPath = path;
                 Cache[path] = go;
                 foreach (KeyValuePair<Component, JsonElement> p in pending)
                 {

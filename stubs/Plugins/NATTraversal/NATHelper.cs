@@ -1,5 +1,5 @@
 // Stand-in for the NAT Traversal plugin's NATTraversal.NATHelper: the facilitator is this machine's own and is
-// reached at once; there is no NAT device between peers of one process.
+// reached at once; there is no NAT device between the peers, which all run on this machine.
 using System.Collections;
 using UnityEngine;
 

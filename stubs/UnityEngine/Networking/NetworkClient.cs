@@ -1,5 +1,6 @@
-// Stand-in for UNET's UnityEngine.Networking.NetworkClient: a client of this process's server, with its own
-// copies of the server's objects (a host's local client shares the server's objects instead).
+// Stand-in for UNET's UnityEngine.Networking.NetworkClient: a client of a server on this machine (another game's or
+// this one's, over a loopback socket), with its own copies of the server's objects (a host's local client is linked
+// in this process and shares the server's objects instead).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -47,12 +48,7 @@ namespace UnityEngine.Networking
             {
                 s_Clients.Add(this);
             }
-            bool local = serverIp == "localhost" || serverIp == "127.0.0.1" || serverIp == "::1";
-            if (local && NetworkServer.active && NetworkServer.listenPort == serverPort)
-            {
-                NetworkServer.Accept(_connection, false);
-            }
-            else
+            if (!NetworkTransport.Connect(_connection, serverIp, serverPort))
             {
                 NetworkTransport.Fail(_connection, NetworkError.Timeout);
             }
@@ -63,7 +59,7 @@ namespace UnityEngine.Networking
             isLocal = true;
             _connection = new NetworkConnection { client = this, hostId = -1, connectionId = 0, address = "localServer" };
             s_Clients.Add(this);
-            NetworkServer.Accept(_connection, true);
+            NetworkTransport.Link(NetworkServer.Accept(true), _connection);
         }
 
         public bool Send(short msgType, MessageBase msg)
@@ -178,12 +174,10 @@ namespace UnityEngine.Networking
             Quaternion rotation = reader.ReadQuaternion();
             bool owned = reader.ReadBoolean();
             short playerId = reader.ReadInt16();
-            var source = string.IsNullOrEmpty(path) ? null : Resources.Load<GameObject>(path);
+            // A copy of the server's object when it is in this process, else of its prefab.
             NetworkIdentity original;
-            if (source == null && NetworkServer.objects.TryGetValue(id, out original) && original != null)
-            {
-                source = original.gameObject;
-            }
+            var source = NetworkServer.objects.TryGetValue(id, out original) && original != null ? original.gameObject
+                : string.IsNullOrEmpty(path) ? null : Resources.Load<GameObject>(path);
             if (source == null)
             {
                 Debug.LogError("NetworkClient: cannot spawn netId " + id + ", no prefab at '" + path + "'");
@@ -196,7 +190,6 @@ namespace UnityEngine.Networking
                 identity = go.AddComponent<NetworkIdentity>();
             }
             identity.netId = new NetworkInstanceId(id);
-            identity.prefabPath = path;
             identity.client = this;
             identity.playerControllerId = playerId;
             objects[id] = identity;

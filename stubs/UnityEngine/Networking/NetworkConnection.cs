@@ -1,5 +1,7 @@
-// Stand-in for UNET's UnityEngine.Networking.NetworkConnection (one end of an in-process link) and PlayerController.
+// Stand-in for UNET's UnityEngine.Networking.NetworkConnection (one end of a link: a loopback socket to a peer, or
+// the in-process link between a host and its own local client) and PlayerController.
 using System.Collections.Generic;
+using System.Net.Sockets;
 
 namespace UnityEngine.Networking
 {
@@ -11,6 +13,9 @@ namespace UnityEngine.Networking
         public string address;
         public NetworkError lastError;
         internal NetworkConnection peer;
+        internal Socket socket;
+        internal long sent;
+        internal long received;
         internal NetworkClient client;
         internal bool connected;
         internal float lastLatency;
@@ -41,12 +46,12 @@ namespace UnityEngine.Networking
 
         internal bool SendWriter(short msgType, NetworkWriter writer)
         {
-            if (!connected || peer == null)
+            if (!connected || (peer == null && socket == null))
             {
                 Debug.LogError("NetworkConnection.Send: connection " + connectionId + " is not connected");
                 return false;
             }
-            NetworkTransport.Post(peer, msgType, writer.ToArray());
+            NetworkTransport.Send(this, msgType, writer.ToArray());
             return true;
         }
 

@@ -9,7 +9,6 @@ namespace UnityEngine.Networking
         bool _isServer;
         Vector3 _sentPosition;
         Quaternion _sentRotation;
-        internal string prefabPath;
         internal NetworkClient client;
 
         public NetworkInstanceId netId { get; internal set; }

@@ -40,6 +40,7 @@ namespace UnityEngine.Networking
             {
                 return false;
             }
+            networkPort = NetworkServer.listenPort;
             NetworkServer.RegisterHandler(MsgType.Connect, msg => OnServerConnect(msg.conn));
             NetworkServer.RegisterHandler(MsgType.Disconnect, msg => OnServerDisconnect(msg.conn));
             NetworkServer.RegisterHandler(MsgType.Ready, msg => OnServerReady(msg.conn));
@@ -98,10 +99,6 @@ namespace UnityEngine.Networking
 
         public void StopServer()
         {
-            if (matchMaker != null)
-            {
-                matchMaker.DropMatchesOf(networkPort);
-            }
             NetworkServer.Shutdown();
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for UNET's UnityEngine.Networking.NetworkServer: the one server of this process.
+// Stand-in for UNET's UnityEngine.Networking.NetworkServer: the one server of this process, listening on a loopback
+// port of this machine (NetworkTransport) for the clients of every game here; the host's local client is linked in.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -39,8 +40,12 @@ namespace UnityEngine.Networking
                 return false;
             }
             NetworkTransport.Init();
+            s_ListenPort = NetworkTransport.Listen(serverPort);
+            if (s_ListenPort < 0)
+            {
+                return false;
+            }
             s_Active = true;
-            s_ListenPort = serverPort;
             if (!s_Handlers.ContainsKey(MsgType.Ready))
             {
                 s_Handlers[MsgType.Ready] = msg => SetClientReady(msg.conn);
@@ -53,7 +58,7 @@ namespace UnityEngine.Networking
             s_Handlers[msgType] = handler;
         }
 
-        internal static NetworkConnection Accept(NetworkConnection clientEnd, bool local)
+        internal static NetworkConnection Accept(bool local)
         {
             var conn = new NetworkConnection();
             conn.hostId = local ? -1 : 0;
@@ -64,7 +69,6 @@ namespace UnityEngine.Networking
             {
                 localConnection = conn;
             }
-            NetworkTransport.Link(conn, clientEnd);
             return conn;
         }
 
@@ -251,7 +255,7 @@ namespace UnityEngine.Networking
             }
             var writer = new NetworkWriter();
             writer.WritePackedUInt32(identity.netId.Value);
-            writer.Write(identity.prefabPath);
+            writer.Write(identity.gameObject.prefabPath);
             writer.Write(identity.transform.position);
             writer.Write(identity.transform.rotation);
             writer.Write(owned);
@@ -328,6 +332,7 @@ namespace UnityEngine.Networking
             }
             s_Connections.Clear();
             localConnection = null;
+            NetworkTransport.StopListening();
             foreach (var identity in objects.Values)
             {
                 if (identity != null)
