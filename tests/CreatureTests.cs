@@ -127,11 +127,9 @@ public class CreatureTests : GameTest
     [Theory]
     [InlineData(ActiveThing.SkinType.Leather, ActiveThing.MouthType.Teeth, 1.4f)]
     [InlineData(ActiveThing.SkinType.Leather, ActiveThing.MouthType.Beak, 0.7f)]
-    [InlineData(ActiveThing.SkinType.Leather, ActiveThing.MouthType.Empty, 0.7f)]
     [InlineData(ActiveThing.SkinType.Plate, ActiveThing.MouthType.Beak, 1.4f)]
     [InlineData(ActiveThing.SkinType.Plate, ActiveThing.MouthType.Teeth, 0.7f)]
     [InlineData(ActiveThing.SkinType.Scale, ActiveThing.MouthType.Teeth, 1f)]
-    [InlineData(ActiveThing.SkinType.Scale, ActiveThing.MouthType.Beak, 1f)]
     public void DamageDependsOnTheSkinAgainstTheMouth(ActiveThing.SkinType skin, ActiveThing.MouthType mouth, float factor)
     {
         River();

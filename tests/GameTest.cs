@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Assets.Code.GameLogic.Things;
 using Assets.Code.GameLogic.Things.Foods;
 using Assets.Code.GameLogic.Things.Insects;
@@ -26,6 +27,9 @@ public abstract class GameTest : IDisposable
         GameLoop.Reset();
         ClearStatics();
         Program.Boot();
+        // Tests begin behind the licence check: their scenes leave OnlineState out (the licence test registers it back).
+        foreach (var scene in Program.Scenes)
+            Program.RegisterScene(scene.Key, scene.Value, "OnlineState");
     }
 
     // The game keeps these in statics across scenes: each test starts with them as a fresh process has them.
@@ -39,10 +43,10 @@ public abstract class GameTest : IDisposable
         Assets.Code.GameLogic.UI.SpectateButton.IsSpectating = Assets.Code.UI.PlaytimeMenu.STATE = PlayerCurrency.CheatsAllowed = PlayerCurrency.UsedCheat = false;
     }
 
-    // Loads a scene as the start does, without the prefabs named in leaveOut (e.g. "OnlineState").
+    // Loads a scene as the start does, without OnlineState and the prefabs named in leaveOut.
     protected static void Load(string scene, params string[] leaveOut)
     {
-        Program.RegisterScene(scene, Program.Scenes[scene], leaveOut);
+        Program.RegisterScene(scene, Program.Scenes[scene], leaveOut.Append("OnlineState").ToArray());
         SceneManager.LoadScene(scene);
         GameLoop.Step();
     }

@@ -11,7 +11,6 @@ public class LaunchTests : GameTest
     [Fact]
     public void FirstRunStoresThePatchDefaultsAndLoadsTheMainMenu()
     {
-        Program.RegisterScene("MainMenu", "MainMenu", "OnlineState");
         Load("Launch");
         GameLoop.Run(0.5f);
 

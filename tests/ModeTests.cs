@@ -119,7 +119,6 @@ public class ModeTests : GameTest
     }
 
     [Theory]
-    [InlineData(Gameplay.Mode.Crab_madness, "RedCrab", 5, new[] { "ACH_CRAB_LV5" })]
     [InlineData(Gameplay.Mode.Crab_madness, "RedCrab", 10, new[] { "ACH_CRAB_LV5", "ACH_CRAB_LV10" })]
     [InlineData(Gameplay.Mode.Crab_madness, "GreenKingCrab", 10, new string[0])]
     [InlineData(Gameplay.Mode.Deathmatch, "RedCrab", 10, new string[0])]

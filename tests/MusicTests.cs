@@ -21,7 +21,7 @@ public class MusicTests : GameTest
     public void TheMusicFollowsTheMenuTheMapAndThePlayersDanger()
     {
         PlayerPrefs.SetInt("GameMode", (int)Gameplay.Mode.Deathmatch);
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         GameLoop.Run(3f);
         Assert.Equal("Menu", Song);
 
@@ -48,7 +48,7 @@ public class MusicTests : GameTest
     [Fact]
     public void TheHalloweenModeSilencesIt()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         GameLoop.Run(3f);
         Assert.Equal("Menu", Song);
         Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "Halloween").SimulateClick();

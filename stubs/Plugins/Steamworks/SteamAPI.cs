@@ -19,11 +19,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool RestartAppIfNecessary(AppId_t unOwnAppID)
-        {
-            return false;
-        }
-
         public static void Shutdown()
         {
             Initialized = false;
