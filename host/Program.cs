@@ -60,11 +60,15 @@ public static class Program
             switch (parts[0])
             {
                 case "": break;
-                case "wait": GameLoop.Run(float.Parse(arg, CultureInfo.InvariantCulture)); break;
+                case "wait": GameLoop.Run(Number(arg)); break;
                 case "press": Input.Press(Key(arg)); GameLoop.Step(); break;
                 case "hold": Input.Hold(Key(arg)); break;
                 case "release": Input.Release(Key(arg)); break;
-                case "click": Click(arg); GameLoop.Step(); break;
+                case "type": Input.Type(arg); GameLoop.Step(); break;
+                case "mouse": Input.MoveMouse(Number(arg.Split(' ')[0]), Number(arg.Split(' ').Last())); GameLoop.Step(); break;
+                case "click": Item(arg)?.SimulateClick(); GameLoop.Step(); break;
+                case "hover": Item(arg)?.SimulateHover(true); GameLoop.Step(); break;
+                case "unhover": Item(arg)?.SimulateHover(false); GameLoop.Step(); break;
                 case "screen": Screen(); break;
                 case "quit": Application.Quit(); break;
                 default: Console.WriteLine("unknown command: " + parts[0]); break;
@@ -78,14 +82,21 @@ public static class Program
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
     }
 
-    static void Click(string name)
+    static float Number(string text)
     {
-        // By the object's name, else by the text it shows (the entries of a list are copies of one object).
+        return float.Parse(text, CultureInfo.InvariantCulture);
+    }
+
+    static tk2dUIItem Item(string name)
+    {
+        // By the object's name, else by the text it shows itself (the entries of a list are copies of one object),
+        // else by a text of its children.
         var items = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>();
         var item = items.FirstOrDefault(i => i.gameObject.name == name)
+            ?? items.FirstOrDefault(i => i.GetComponent<tk2dTextMesh>()?.text == name)
             ?? items.FirstOrDefault(i => i.GetComponentsInChildren<tk2dTextMesh>().Any(t => t.text == name));
         if (item == null) Console.WriteLine("nothing to click named " + name);
-        else item.SimulateClick();
+        return item;
     }
 
     static void Screen()
@@ -98,5 +109,19 @@ public static class Program
         foreach (var creature in UnityEngine.Object.FindObjectsOfType<Assets.Code.LivingEntity>())
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "creature {0}{1}: level {2}, health {3:0.#}/{4:0.#}, at {5}",
                 creature.name, creature.IsMyPlayer ? " (player)" : string.Empty, creature.Level, creature.Health, creature.MaxHealth, creature.transform.position));
+        var foods = UnityEngine.Object.FindObjectsOfType<Assets.Code.Things.Food>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<SimpleFood>());
+        foreach (var kind in foods.GroupBy(f => f.GetType().Name))
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "food {0}: {1}, lowest y {2:0.0}", kind.Key, kind.Count(), kind.Min(f => f.transform.position.y)));
+        if (Assets.Code.GameLogic.InGameCamera.Exists)
+            Console.WriteLine("camera at " + Assets.Code.GameLogic.InGameCamera.Instance.transform.position);
+        if (Assets.Code.UI.UICamera.Exists)
+            Console.WriteLine("UI camera " + (Assets.Code.UI.UICamera.Instance.GetComponent<Camera>().enabled ? "on" : "off"));
+        if (Assets.Code.Maps.Map.Instance != null)
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "sun intensity {0:0.##}", Assets.Code.Maps.Map.Instance.Sun.intensity));
+        Console.WriteLine("time scale " + Time.timeScale.ToString(CultureInfo.InvariantCulture));
+        var music = DRAVOVIA.Adaptos.Adaptos.Instance;
+        if (music != null)
+            Console.WriteLine("music " + (music.playingSong != null ? music.playingSong.name : "none") + ": "
+                + string.Join(", ", music.GetComponentsInChildren<AudioSource>().Where(a => a.isPlaying && a.clip != null).Select(a => a.clip.name)));
     }
 }

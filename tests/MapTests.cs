@@ -113,9 +113,8 @@ public class MapTests : GameTest
         Assert.False(fish.IsSprinting);
 
         var yaw = fish.TargetRotation.eulerAngles.y;
-        Input.SetAxis("Mouse X", 10);
+        Input.MoveMouse(10, 0);
         GameLoop.Step();
-        Input.SetAxis("Mouse X", 0);
         Assert.Equal(10 * (0.5f + Controls.Instance.MouseIntensity), Mathf.DeltaAngle(yaw, fish.TargetRotation.eulerAngles.y), 2);
 
         Input.Press(KeyCode.Mouse0);
@@ -131,9 +130,8 @@ public class MapTests : GameTest
         var fish = Spawn();
         Graphics.Set(Graphics.Setting.INVERT_Y, invertY);
         var before = fish.TargetRotation;
-        Input.SetAxis("Mouse Y", 10);
+        Input.MoveMouse(0, 10);
         GameLoop.Step();
-        Input.SetAxis("Mouse Y", 0);
         Assert.Equal(sign * 10, Mathf.DeltaAngle((Quaternion.Inverse(before) * fish.TargetRotation).eulerAngles.x, 0) * -1, 1);
     }
 

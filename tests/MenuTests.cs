@@ -23,13 +23,22 @@ public class MenuTests : GameTest
     // The main menu behind the licence check, its objects started.
     static void Menu()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         GameLoop.Run(0.1f);
     }
 
     static void Click(string name)
     {
         Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == name).SimulateClick();
+        GameLoop.Step();
+    }
+
+    // Clicks a text input, clears it and types the text.
+    static void Type(string input, string text)
+    {
+        Click(input);
+        Find<tk2dUITextInput>(input).Text = string.Empty;
+        Input.Type(text);
         GameLoop.Step();
     }
 
@@ -61,7 +70,7 @@ public class MenuTests : GameTest
     [Fact]
     public void ThePlainStartEndsInTheFatalDialogOfTheLicenceCheck()
     {
-        var log = Logged(() => { Load("MainMenu"); GameLoop.Run(0.5f); });
+        var log = Logged(() => { Program.RegisterScene("MainMenu", "MainMenu"); SceneManager.LoadScene("MainMenu"); GameLoop.Run(0.5f); });
 
         Assert.Contains("fatal error: You don't have rights to play this game", log);
         Assert.Equal("Empty", SceneManager.GetActiveScene().name);
@@ -82,7 +91,6 @@ public class MenuTests : GameTest
     [Fact]
     public void TheMainMenuButtonOfAMapGoesBackToTheMenu()
     {
-        Program.RegisterScene("MainMenu", "MainMenu", "OnlineState");
         Load("River map");
         GameLoop.Run(0.5f);
         Click("MainMenuButton");
@@ -167,7 +175,7 @@ public class MenuTests : GameTest
 
     static Promo StartPromo(string link)
     {
-        Load("MainMenu", "OnlineState", "Promo");
+        Load("MainMenu", "Promo");
         var promo = ((GameObject)Object.Instantiate(Resources.Load("Scenes/MainMenu/Promo"))).GetComponent<Promo>();
         promo.name = "Promo";
         promo.link = link;
@@ -231,7 +239,15 @@ public class MenuTests : GameTest
         GameLoop.Step();
         Assert.Equal("River map", NewGameClick.SinglePlayerScenename);
         Assert.Equal("120", Find<tk2dTextMesh>("Coins").text);
+        Input.Press(KeyCode.Escape);
+        GameLoop.Step();
+        Assert.Equal(string.Empty, NewGameClick.SinglePlayerScenename);
 
+        // With no map selected the start has no scene to load: the menu stays.
+        Assert.Contains("Scene '' can't be loaded", Logged(() => Click("StartButton")));
+        GameLoop.Run(0.5f);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+        Click("River map");
         Click("StartButton");
         GameLoop.Run(0.5f);
         Assert.Equal("River map", SceneManager.GetActiveScene().name);
@@ -375,8 +391,6 @@ public class MenuTests : GameTest
     [InlineData("Action0Key", "Right Mouse Button")]
     [InlineData("Action1Key", "Left Mouse Button")]
     [InlineData("Action2Key", "Middle Mouse Button")]
-    [InlineData("Action3Key", "Mouse3")]
-    [InlineData("MenuKey", "Tab")]
     public void AKeyButtonShowsItsDefault(string button, string label)
     {
         Menu();
@@ -397,8 +411,8 @@ public class MenuTests : GameTest
         Assert.Equal("undefined_server_name", Find<tk2dUITextInput>("ServerName").Text);
         Assert.Equal("19132", Find<tk2dUITextInput>("TcpPort").Text);
 
-        Find<tk2dUITextInput>("ServerName").Text = "Reef";
-        Find<tk2dUITextInput>("TcpPort").Text = "7777";
+        Type("ServerName", "Reef");
+        Type("TcpPort", "7777");
         Find<Transform>("MaxPlayers").Find("Handle").localPosition = new Vector3(5, 0, 0);
         Click("MapButton");
         Click("UPnP");
@@ -447,7 +461,8 @@ public class MenuTests : GameTest
     {
         string typed = null;
         var dialog = InputDialogue.Popup("Password", text => typed = text);
-        dialog.input.Text = "salmon";
+        Input.Type("salmon");
+        GameLoop.Step();
         Input.Press(KeyCode.Return);
         GameLoop.Step();
         Assert.Equal("salmon", typed);

@@ -45,7 +45,7 @@ public class NetTests : GameTest
     // The main menu's multiplayer panel creates a server on the default map through the create dialog.
     static void Host()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         Click("MultiplayerButton");
         Click("CreateServerButton");
         GameLoop.Run(0.5f);
@@ -140,7 +140,8 @@ public class NetTests : GameTest
         Input.Press(KeyCode.Return);
         GameLoop.Step();
         Assert.True(ChatInterfaces.Active);
-        ChatInterfaces.Instance.Input.Text = "hello";
+        Input.Type("hello");
+        GameLoop.Step();
         Input.Press(KeyCode.Return);
         GameLoop.Run(0.2f);
 
@@ -155,7 +156,7 @@ public class NetTests : GameTest
     [Fact]
     public void AnAchievementIsStoredShownAndListedAsAchieved()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         SteamUserStats.Achievements["ACH_CRAB_LV5"] = false;
         SteamUserStats.Achievements["ACH_ARAPAIMA"] = true;
         Assert.NotNull(SteamStatsAndAchievements.Instance);

@@ -1,5 +1,7 @@
-// Stands in for UnityEngine.Input: keys, mouse buttons, axes and the mouse position as the host or a test sets them
-// (Press, Hold, Release, SetAxis, SetMousePosition); a change takes effect at the start of the next frame.
+// Stands in for UnityEngine.Input: keys, mouse buttons, typed text, mouse movement and position as the host or a test
+// gives them (Press, Hold, Release, Type, MoveMouse, SetMousePosition); a change takes effect at the start of the next
+// frame. Typed text is that frame's inputString ("\b" for Backspace); a movement is that frame's "Mouse X"/"Mouse Y"
+// axes, then they are 0.
 using System;
 using System.Collections.Generic;
 
@@ -20,8 +22,12 @@ namespace UnityEngine
         private static readonly List<KeyValuePair<KeyCode, Change>> Pending = new List<KeyValuePair<KeyCode, Change>>();
         private static readonly List<KeyCode> ReleaseNext = new List<KeyCode>();
         private static readonly Dictionary<string, float> Axes = new Dictionary<string, float>();
+        private static string _typed = string.Empty;
+        private static Vector2 _mouseMove;
 
         public static Vector3 mousePosition { get; private set; }
+
+        public static string inputString { get; private set; } = string.Empty;
 
         public static Vector2 mouseScrollDelta
         {
@@ -43,9 +49,14 @@ namespace UnityEngine
             Pending.Add(new KeyValuePair<KeyCode, Change>(key, Change.Release));
         }
 
-        public static void SetAxis(string axisName, float value)
+        public static void Type(string text)
         {
-            Axes[axisName] = value;
+            _typed += text;
+        }
+
+        public static void MoveMouse(float dx, float dy)
+        {
+            _mouseMove += new Vector2(dx, dy);
         }
 
         public static void SetMousePosition(Vector3 position)
@@ -85,6 +96,12 @@ namespace UnityEngine
                 }
             }
             Pending.Clear();
+            inputString = (Down.Contains(KeyCode.Backspace) ? "\b" : string.Empty) + _typed;
+            _typed = string.Empty;
+            Axes["Mouse X"] = _mouseMove.x;
+            Axes["Mouse Y"] = _mouseMove.y;
+            mousePosition += new Vector3(_mouseMove.x, _mouseMove.y, 0f);
+            _mouseMove = Vector2.zero;
         }
 
         internal static void Reset()
@@ -95,6 +112,8 @@ namespace UnityEngine
             Pending.Clear();
             ReleaseNext.Clear();
             Axes.Clear();
+            inputString = _typed = string.Empty;
+            _mouseMove = Vector2.zero;
             mousePosition = Vector3.zero;
         }
 

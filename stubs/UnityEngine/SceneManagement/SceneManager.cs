@@ -1,6 +1,6 @@
 // Stands in for UnityEngine.SceneManagement (SceneManager, Scene). A scene is what the host registers
 // for its name (RegisterScene); a load, applied at the end of the frame, destroys what is not DontDestroyOnLoad and
-// builds the named scene.
+// builds the named scene. A name that no scene has logs an error and loads nothing, the current scene stays.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,6 +36,11 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
+            if (!Builds.ContainsKey(sceneName))
+            {
+                Debug.LogError("Scene '" + sceneName + "' can't be loaded: it is not in the build.");
+                return null;
+            }
             _pending = sceneName;
             _pendingOp = new AsyncOperation();
             return _pendingOp;
@@ -52,16 +57,12 @@ namespace UnityEngine.SceneManagement
             _pending = null;
             _pendingOp = null;
             GameLoop.DestroyScene(false);
-            string registered = Builds.Keys.FirstOrDefault(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
-            _active = new Scene { name = registered ?? name };
+            string registered = Builds.Keys.First(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+            _active = new Scene { name = registered };
             Time.LevelLoaded();
             try
             {
-                Action build;
-                if (Builds.TryGetValue(name, out build))
-                {
-                    build();
-                }
+                Builds[name]();
                 op.isDone = true;
             }
             catch (Exception e)
