@@ -65,7 +65,11 @@ public static class Program
                 case "hold": Input.Hold(Key(arg)); break;
                 case "release": Input.Release(Key(arg)); break;
                 case "type": Input.Type(arg); GameLoop.Step(); break;
-                case "mouse": Input.MoveMouse(Number(arg.Split(' ')[0]), Number(arg.Split(' ').Last())); GameLoop.Step(); break;
+                case "mouse":
+                    var move = arg.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                    Input.MoveMouse(Number(move[0]), Number(move[1]));
+                    GameLoop.Step();
+                    break;
                 case "click": Item(arg)?.SimulateClick(); GameLoop.Step(); break;
                 case "hover": Item(arg)?.SimulateHover(true); GameLoop.Step(); break;
                 case "unhover": Item(arg)?.SimulateHover(false); GameLoop.Step(); break;
