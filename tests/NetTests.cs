@@ -45,7 +45,7 @@ public class NetTests : GameTest
     // The main menu's multiplayer panel creates a server on the default map through the create dialog.
     static void Host()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         // Any free port: the tests of other checkouts on this machine may be hosting at the same time.
         NetworkManager.singleton.networkPort = 0;
         Click("MultiplayerButton");
@@ -143,7 +143,8 @@ public class NetTests : GameTest
         Input.Press(KeyCode.Return);
         GameLoop.Step();
         Assert.True(ChatInterfaces.Active);
-        ChatInterfaces.Instance.Input.Text = "hello";
+        Input.Type("hello");
+        GameLoop.Step();
         Input.Press(KeyCode.Return);
         GameLoop.Run(0.2f);
 
@@ -158,7 +159,7 @@ public class NetTests : GameTest
     [Fact]
     public void AnAchievementIsStoredShownAndListedAsAchieved()
     {
-        Load("MainMenu", "OnlineState");
+        Load("MainMenu");
         SteamUserStats.Achievements["ACH_CRAB_LV5"] = false;
         SteamUserStats.Achievements["ACH_ARAPAIMA"] = true;
         Assert.NotNull(SteamStatsAndAchievements.Instance);
