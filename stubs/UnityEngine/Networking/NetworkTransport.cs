@@ -153,24 +153,15 @@ namespace UnityEngine.Networking
             new Thread(() => Read(conn, socket)) { IsBackground = true }.Start();
         }
 
-        // The connection's thread: waits for bytes, then queues the whole frames that came, holding the connection (see
-        // Settle). A socket closed without the far end's Disconnect frame (which carries its error) is a timeout.
+        // The connection's thread: queues the frames as they come. A socket closed without the far end's Disconnect
+        // frame (which carries its error) is a timeout.
         static void Read(NetworkConnection conn, Socket socket)
         {
             var error = NetworkError.Timeout;
             try
             {
-                bool open = true;
-                while (open && socket.Poll(-1, SelectMode.SelectRead))
+                while (ReadFrame(conn, socket, ref error))
                 {
-                    lock (conn)
-                    {
-                        open = socket.Available > 0;
-                        while (open && socket.Available > 0)
-                        {
-                            open = ReadFrame(conn, socket, ref error);
-                        }
-                    }
                 }
             }
             catch (SocketException)
@@ -179,10 +170,7 @@ namespace UnityEngine.Networking
             catch (ObjectDisposedException)
             {
             }
-            lock (conn)
-            {
-                socket.Dispose();
-            }
+            socket.Dispose();
             s_Queue.Enqueue(new Delivery { to = conn, msgType = MsgType.Disconnect, data = new[] { (byte)error }, sentTicks = DateTime.UtcNow.Ticks, remote = true });
         }
 
@@ -199,13 +187,13 @@ namespace UnityEngine.Networking
             {
                 return false;
             }
-            Interlocked.Increment(ref conn.received);
             if (msgType == MsgType.Disconnect)
             {
                 error = (NetworkError)data[0];
                 return false;
             }
             s_Queue.Enqueue(new Delivery { to = conn, msgType = msgType, data = data, sentTicks = BitConverter.ToInt64(head, 6), remote = true });
+            Interlocked.Increment(ref conn.received);
             return true;
         }
 
