@@ -271,6 +271,22 @@ public class CreatureTests : GameTest
         Assert.True(me.PassiveValue >= charge);
     }
 
+    [Fact]
+    public void AnUltimateShowsOnTheHudForThePlayersFishOnly()
+    {
+        River();
+        Spawn("Dolphin", Here + Vector3.right * 5);
+        GameLoop.Step();
+        Assert.False(MyUltimate.Instance.gameObject.activeSelf);
+
+        // As MyFishState spawns the chosen fish: the controller is added before the fish's Start.
+        CloseMenu();
+        var me = NpcGenerator.Instance.Spawn(Resources.Load<LivingEntity>("NPCS/Dolphin"), Here);
+        me.gameObject.AddComponent<PlayerController>();
+        GameLoop.Step();
+        Assert.True(MyUltimate.Instance.gameObject.activeSelf);
+    }
+
     // A creature of the prefab with the given passive in place, applied by its Start.
     static LivingEntity SpawnWith(System.Type passive, string prefab, Vector3 pos, int level = 1)
     {

@@ -34,6 +34,8 @@ public abstract class GameTest : IDisposable
         Assets.Code.LivingEntity.FishAmountList.Clear();
         Bumph.Amount = Shrimp.Amount = Sugar.Amount = Plancton.Amount = Insect.Amount = PirateCoin.amount = Rum.amount = 0;
         Assets.Code.UI.Extensions.FishSelectButton.CurrentlySelectedLivingEntity = null;
+        Assets.Code.UI.Extensions.FishSelectButton.SkinId = -1;
+        Assets.Code.PlayerController.Instance = null;
         Gameplay.GM = Gameplay.Mode.ALL;
         Gameplay.Diff = Gameplay.Difficult.Easy;
         Assets.Code.GameLogic.UI.SpectateButton.IsSpectating = Assets.Code.UI.PlaytimeMenu.STATE = PlayerCurrency.CheatsAllowed = PlayerCurrency.UsedCheat = false;

@@ -10,7 +10,7 @@ namespace Assets.Code.GameLogic.Things.Abilities {
         public string Description = "missing active description";
 
         public virtual void Apply(LivingEntity e) {
-            if (e == PlayerController.Instance.CurrentLivingEntity) {
+            if (PlayerController.Instance != null && e == PlayerController.Instance.CurrentLivingEntity) {
                 MyUltimate.Instance.gameObject.SetActive(true);
             }
         }
