@@ -69,6 +69,11 @@ public class ModeTests : GameTest
     [Fact]
     public void TouchingAGiftStoresItsAchievementThreeSecondsLaterAndUnlocksTheSkin()
     {
+        // Bibos takes the map's Survival-only spawn, so that it is offered in Deathmatch.
+        var bibos = Resources.Load<LivingEntity>("NPCS/Bibos");
+        var spawn = Resources.Load<GameObject>("Scenes/Map/Map").transform.Find("Spawns/Bass").GetComponent<NPCSpawn>();
+        spawn.fish = bibos;
+        spawn.Mode = Gameplay.Mode.Deathmatch;
         Start("River map", Gameplay.Mode.Deathmatch);
         var gift = GameObject.Find("Gift");
         var skin = Resources.Load<GameObject>("NPCS/Pugbos").GetComponent<RequiresAchievement>();
@@ -82,6 +87,23 @@ public class ModeTests : GameTest
         GameLoop.Run(2.5f);
         Assert.True(SteamUserStats.Achievements["ACH_XMAS_PUGBOS"]);
         Assert.True(skin.IsFulfilled());
+
+        // The fish selection offers the skin with its species (Bibos: Mecha, Fossil, Pugbos) and plays it.
+        var select = Object.FindObjectsOfType<FishSelectFilterButton>().Single();
+        select.GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Step();
+        Object.FindObjectsOfType<FishSelectButton>().First(b => b.ThisLivingEntity == bibos).GetComponent<tk2dUIItem>().SimulateClick();
+        select.NextSkin.SimulateClick();
+        Assert.False(select.UnlockedAnchor.activeSelf);
+        select.NextSkin.SimulateClick();
+        select.NextSkin.SimulateClick();
+        Assert.True(select.UnlockedAnchor.activeSelf);
+        PlayerCurrency.Amount = bibos.Cost;
+        select.PlayButton.GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Run(3f);
+        Input.Press(KeyCode.Space);
+        GameLoop.Run(0.1f);
+        Assert.IsType<Pugbos>(PlayerController.Instance.CurrentLivingEntity);
     }
 
     [Fact]
