@@ -47,6 +47,19 @@ public abstract class GameTest : IDisposable
         GameLoop.Step();
     }
 
+    // Every entry of the fish list, the hidden ones too (the list shows only those next to the chosen one).
+    protected static Assets.Code.UI.Extensions.FishSelectButton[] AllListed()
+    {
+        Transform list = UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>()[0].transform.parent;
+        var all = new System.Collections.Generic.List<Assets.Code.UI.Extensions.FishSelectButton>();
+        for (int i = 0; i < list.childCount; i++)
+        {
+            var b = list.GetChild(i).GetComponent<Assets.Code.UI.Extensions.FishSelectButton>();
+            if (b.ThisLivingEntity != null) all.Add(b);
+        }
+        return all.ToArray();
+    }
+
     public void Dispose()
     {
         Assert.Empty(GameLoop.Exceptions);

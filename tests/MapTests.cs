@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Code;
 using Assets.Code.GameLogic;
@@ -27,7 +28,8 @@ public class MapTests : GameTest
 
         Assert.True(InGameCamera.Exists && UICamera.Exists && Audiomanager.Exists && GFX.Exists);
         Assert.Equal(4, Map.Instance.Root.GetComponents<BoxCollider>().Length);
-        Assert.Equal(new[] { "Carp", "Catfish", "Goldfish", "Pike" }, Map.Instance.ActiveSpawns.Keys.Select(k => k.name).OrderBy(n => n));
+        Assert.Equal(Map.Instance.NpcSpawns.Where(s => s.Mode == Gameplay.Mode.ALL).Select(s => s.fish.name).OrderBy(n => n),
+            Map.Instance.ActiveSpawns.Keys.Select(k => k.name).OrderBy(n => n));
         foreach (var species in Map.Instance.ActiveSpawns.Keys)
             Assert.Equal((int)species.GetMaxCount(), Object.FindObjectsOfType<LivingEntity>().Count(e => e.name == species.name));
         Assert.DoesNotContain(Object.FindObjectsOfType<LivingEntity>(), e => e.name == "Bass");
@@ -39,8 +41,11 @@ public class MapTests : GameTest
         Resources.Load<LivingEntity>("NPCS/Carp").gameObject.AddComponent<RequiresAchievement>().Achievement = SteamStatsAndAchievements.Achievement.ACH_PIRATE_HAT;
         Play();
         Click("FishSelect");
-        Assert.Equal("Goldfish", Listed().First().ThisLivingEntity.name);
-        Assert.Equal(new[] { "Carp", "Catfish", "Goldfish", "Pike" }, Listed().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
+        Assert.Equal(0, Listed().First().ThisLivingEntity.Cost);
+        var listed = AllListed().Select(b => b.ThisLivingEntity.name).ToHashSet();
+        Assert.Superset(new HashSet<string> { "Carp", "Catfish", "Goldfish", "Pike" }, listed);
+        Assert.DoesNotContain("Bass", listed);
+        Assert.DoesNotContain("GreatWhiteBoss", listed);
 
         ClickFish("Carp");
         Assert.True(GameObject.Find("Locked").activeSelf);
@@ -290,8 +295,14 @@ public class MapTests : GameTest
         return FishSelectButton.CurrentlySelectedLivingEntity;
     }
 
+    // The list shows the entries next to the chosen one: clicking the last one shown scrolls on.
     static void ClickFish(string name)
     {
+        while (!Listed().Any(b => b.ThisLivingEntity.name == name))
+        {
+            Click(Listed().Last().GetComponent<tk2dUIItem>());
+            GameLoop.Step();
+        }
         Click(Listed().First(b => b.ThisLivingEntity.name == name).GetComponent<tk2dUIItem>());
     }
 

@@ -114,8 +114,8 @@ public class ModeTests : GameTest
         Assert.Contains(Map.Instance.ActiveSpawns.Keys, e => e.name == "EvilKingCrab");
         Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "FishSelect").SimulateClick();
         GameLoop.Step();
-        Assert.Equal(new[] { "GreenKingCrab", "PirateCrab", "RedCrab" },
-            Object.FindObjectsOfType<FishSelectButton>().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
+        Assert.Equal(new[] { "ColosalCrab", "GreenKingCrab", "Lobster", "MantisShrimp", "Megalograptus", "PirateCrab", "RedCrab", "RedKingCrab" },
+            AllListed().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
     }
 
     [Theory]

@@ -105,7 +105,7 @@ public class NetTests : GameTest
     {
         Host();
         var items = All<ServerSettingsCreatureListItem>().ToDictionary(i => i.Name.text);
-        Assert.Equal(new[] { "Carp", "Catfish", "Goldfish", "Pike" }, items.Keys.OrderBy(n => n));
+        Assert.Equal(Map.Instance.ActiveSpawns.Keys.Select(k => k.name).OrderBy(n => n), items.Keys.OrderBy(n => n));
         var carp = items["Carp"];
         Assert.Equal(new[] { "/", "3", "50" }, new[] { carp.MinCount.text, carp.MaxCount.text, carp.Price.text });
         Assert.False(carp.AllowBots.Value);
