@@ -159,6 +159,22 @@ public class ModeTests : GameTest
     }
 
     [Fact]
+    public void ACrabFromItsSpawnLandsOnTheFloorAndWalksWithW()
+    {
+        Start("Great map", Gameplay.Mode.Crab_madness);
+        var me = (Crab)Play("RedCrab");
+        GameLoop.Run(2f);
+        Assert.True(me.Grounded);
+        Vector3 from = me.transform.position;
+
+        Input.Hold(KeyCode.W);
+        GameLoop.Run(2f);
+        Input.Release(KeyCode.W);
+        Assert.True(me.Grounded && me.transform.position.y > -40.5f);
+        Assert.True(Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(me.transform.position.x, 0, me.transform.position.z)) > 5f);
+    }
+
+    [Fact]
     public void DrinkingRumMakesThePirateCrabDrunk()
     {
         Start("Alpha map", Gameplay.Mode.Crab_madness);
