@@ -53,6 +53,37 @@ public abstract class GameTest : IDisposable
         GameLoop.Step();
     }
 
+    // Every entry of the fish list, the hidden ones too (the list shows only those next to the chosen one).
+    // The fish list's entries that show, from left to right.
+    protected static Assets.Code.UI.Extensions.FishSelectButton[] Listed()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>().OrderBy(b => b.transform.localPosition.x).ToArray();
+    }
+
+    // The list shows the entries next to the chosen one: clicking the last one shown scrolls on.
+    protected static void ClickFish(string name)
+    {
+        while (!Listed().Any(b => b.ThisLivingEntity.name == name))
+        {
+            Listed().Last().GetComponent<tk2dUIItem>().SimulateClick();
+            GameLoop.Step();
+        }
+        Listed().First(b => b.ThisLivingEntity.name == name).GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Step();
+    }
+
+    protected static Assets.Code.UI.Extensions.FishSelectButton[] AllListed()
+    {
+        Transform list = UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>()[0].transform.parent;
+        var all = new System.Collections.Generic.List<Assets.Code.UI.Extensions.FishSelectButton>();
+        for (int i = 0; i < list.childCount; i++)
+        {
+            var b = list.GetChild(i).GetComponent<Assets.Code.UI.Extensions.FishSelectButton>();
+            if (b.ThisLivingEntity != null) all.Add(b);
+        }
+        return all.ToArray();
+    }
+
     public void Dispose()
     {
         Assert.Empty(GameLoop.Exceptions);

@@ -69,11 +69,7 @@ public class ModeTests : GameTest
     [Fact]
     public void TouchingAGiftStoresItsAchievementThreeSecondsLaterAndUnlocksTheSkin()
     {
-        // Bibos takes the map's Survival-only spawn, so that it is offered in Deathmatch.
         var bibos = Resources.Load<LivingEntity>("NPCS/Bibos");
-        var spawn = Resources.Load<GameObject>("Scenes/Map/Map").transform.Find("Spawns/Bass").GetComponent<NPCSpawn>();
-        spawn.fish = bibos;
-        spawn.Mode = Gameplay.Mode.Deathmatch;
         Start("River map", Gameplay.Mode.Deathmatch);
         var gift = GameObject.Find("Gift");
         var skin = Resources.Load<GameObject>("NPCS/Pugbos").GetComponent<RequiresAchievement>();
@@ -92,7 +88,7 @@ public class ModeTests : GameTest
         var select = Object.FindObjectsOfType<FishSelectFilterButton>().Single();
         select.GetComponent<tk2dUIItem>().SimulateClick();
         GameLoop.Step();
-        Object.FindObjectsOfType<FishSelectButton>().First(b => b.ThisLivingEntity == bibos).GetComponent<tk2dUIItem>().SimulateClick();
+        ClickFish("Bibos");
         select.NextSkin.SimulateClick();
         Assert.False(select.UnlockedAnchor.activeSelf);
         select.NextSkin.SimulateClick();
@@ -136,8 +132,8 @@ public class ModeTests : GameTest
         Assert.Contains(Map.Instance.ActiveSpawns.Keys, e => e.name == "EvilKingCrab");
         Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "FishSelect").SimulateClick();
         GameLoop.Step();
-        Assert.Equal(new[] { "GreenKingCrab", "PirateCrab", "RedCrab" },
-            Object.FindObjectsOfType<FishSelectButton>().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
+        Assert.Equal(new[] { "ColosalCrab", "GreenKingCrab", "Lobster", "MantisShrimp", "Megalograptus", "PirateCrab", "RedCrab", "RedKingCrab" },
+            AllListed().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
     }
 
     [Theory]
@@ -178,6 +174,22 @@ public class ModeTests : GameTest
         Assert.True(me.HasSword && me.Sabre.activeSelf);
         Assert.Equal(Assets.Code.GameLogic.Things.Actions.ThingAction.Type.Swing, me.DamageAction);
         Assert.Equal(new[] { "ACH_PIRATE_HAT", "ACH_PIRATE_SABRE" }, SteamUserStats.Achievements.Keys.OrderBy(a => a));
+    }
+
+    [Fact]
+    public void ACrabFromItsSpawnLandsOnTheFloorAndWalksWithW()
+    {
+        Start("Great map", Gameplay.Mode.Crab_madness);
+        var me = (Crab)Play("RedCrab");
+        GameLoop.Run(2f);
+        Assert.True(me.Grounded);
+        Vector3 from = me.transform.position;
+
+        Input.Hold(KeyCode.W);
+        GameLoop.Run(2f);
+        Input.Release(KeyCode.W);
+        Assert.True(me.Grounded && me.transform.position.y > -40.5f);
+        Assert.True(Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(me.transform.position.x, 0, me.transform.position.z)) > 5f);
     }
 
     [Fact]
