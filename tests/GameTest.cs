@@ -53,7 +53,6 @@ public abstract class GameTest : IDisposable
         GameLoop.Step();
     }
 
-    // Every entry of the fish list, the hidden ones too (the list shows only those next to the chosen one).
     // The fish list's entries that show, from left to right.
     protected static Assets.Code.UI.Extensions.FishSelectButton[] Listed()
     {
@@ -72,6 +71,7 @@ public abstract class GameTest : IDisposable
         GameLoop.Step();
     }
 
+    // Every entry of the fish list, the hidden ones too (the list shows only those next to the chosen one).
     protected static Assets.Code.UI.Extensions.FishSelectButton[] AllListed()
     {
         Transform list = UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>()[0].transform.parent;
