@@ -39,6 +39,8 @@ public abstract class GameTest : IDisposable
         Assets.Code.LivingEntity.FishAmountList.Clear();
         Bumph.Amount = Shrimp.Amount = Sugar.Amount = Plancton.Amount = Insect.Amount = PirateCoin.amount = Rum.amount = 0;
         Assets.Code.UI.Extensions.FishSelectButton.CurrentlySelectedLivingEntity = null;
+        Assets.Code.UI.Extensions.FishSelectButton.SkinId = -1;
+        Assets.Code.PlayerController.Instance = null;
         Gameplay.GM = Gameplay.Mode.ALL;
         Gameplay.Diff = Gameplay.Difficult.Easy;
         Assets.Code.GameLogic.UI.SpectateButton.IsSpectating = Assets.Code.UI.PlaytimeMenu.STATE = PlayerCurrency.CheatsAllowed = PlayerCurrency.UsedCheat = false;
@@ -50,6 +52,37 @@ public abstract class GameTest : IDisposable
         Program.RegisterScene(scene, Program.Scenes[scene], leaveOut.Append("OnlineState").ToArray());
         SceneManager.LoadScene(scene);
         GameLoop.Step();
+    }
+
+    // The fish list's entries that show, from left to right.
+    protected static Assets.Code.UI.Extensions.FishSelectButton[] Listed()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>().OrderBy(b => b.transform.localPosition.x).ToArray();
+    }
+
+    // The list shows the entries next to the chosen one: clicking the last one shown scrolls on.
+    protected static void ClickFish(string name)
+    {
+        while (!Listed().Any(b => b.ThisLivingEntity.name == name))
+        {
+            Listed().Last().GetComponent<tk2dUIItem>().SimulateClick();
+            GameLoop.Step();
+        }
+        Listed().First(b => b.ThisLivingEntity.name == name).GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Step();
+    }
+
+    // Every entry of the fish list, the hidden ones too (the list shows only those next to the chosen one).
+    protected static Assets.Code.UI.Extensions.FishSelectButton[] AllListed()
+    {
+        Transform list = UnityEngine.Object.FindObjectsOfType<Assets.Code.UI.Extensions.FishSelectButton>()[0].transform.parent;
+        var all = new System.Collections.Generic.List<Assets.Code.UI.Extensions.FishSelectButton>();
+        for (int i = 0; i < list.childCount; i++)
+        {
+            var b = list.GetChild(i).GetComponent<Assets.Code.UI.Extensions.FishSelectButton>();
+            if (b.ThisLivingEntity != null) all.Add(b);
+        }
+        return all.ToArray();
     }
 
     public void Dispose()

@@ -69,6 +69,7 @@ public class ModeTests : GameTest
     [Fact]
     public void TouchingAGiftStoresItsAchievementThreeSecondsLaterAndUnlocksTheSkin()
     {
+        var bibos = Resources.Load<LivingEntity>("NPCS/Bibos");
         Start("River map", Gameplay.Mode.Deathmatch);
         var gift = GameObject.Find("Gift");
         var skin = Resources.Load<GameObject>("NPCS/Pugbos").GetComponent<RequiresAchievement>();
@@ -82,6 +83,23 @@ public class ModeTests : GameTest
         GameLoop.Run(2.5f);
         Assert.True(SteamUserStats.Achievements["ACH_XMAS_PUGBOS"]);
         Assert.True(skin.IsFulfilled());
+
+        // The fish selection offers the skin with its species (Bibos: Mecha, Fossil, Pugbos) and plays it.
+        var select = Object.FindObjectsOfType<FishSelectFilterButton>().Single();
+        select.GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Step();
+        ClickFish("Bibos");
+        select.NextSkin.SimulateClick();
+        Assert.False(select.UnlockedAnchor.activeSelf);
+        select.NextSkin.SimulateClick();
+        select.NextSkin.SimulateClick();
+        Assert.True(select.UnlockedAnchor.activeSelf);
+        PlayerCurrency.Amount = bibos.Cost;
+        select.PlayButton.GetComponent<tk2dUIItem>().SimulateClick();
+        GameLoop.Run(3f);
+        Input.Press(KeyCode.Space);
+        GameLoop.Run(0.1f);
+        Assert.IsType<Pugbos>(PlayerController.Instance.CurrentLivingEntity);
     }
 
     [Fact]
@@ -114,8 +132,8 @@ public class ModeTests : GameTest
         Assert.Contains(Map.Instance.ActiveSpawns.Keys, e => e.name == "EvilKingCrab");
         Object.FindObjectsOfType<tk2dUIItem>().First(i => i.name == "FishSelect").SimulateClick();
         GameLoop.Step();
-        Assert.Equal(new[] { "GreenKingCrab", "PirateCrab", "RedCrab" },
-            Object.FindObjectsOfType<FishSelectButton>().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
+        Assert.Equal(new[] { "ColosalCrab", "GreenKingCrab", "Lobster", "MantisShrimp", "Megalograptus", "PirateCrab", "RedCrab", "RedKingCrab" },
+            AllListed().Select(b => b.ThisLivingEntity.name).OrderBy(n => n));
     }
 
     [Theory]
@@ -156,6 +174,22 @@ public class ModeTests : GameTest
         Assert.True(me.HasSword && me.Sabre.activeSelf);
         Assert.Equal(Assets.Code.GameLogic.Things.Actions.ThingAction.Type.Swing, me.DamageAction);
         Assert.Equal(new[] { "ACH_PIRATE_HAT", "ACH_PIRATE_SABRE" }, SteamUserStats.Achievements.Keys.OrderBy(a => a));
+    }
+
+    [Fact]
+    public void ACrabFromItsSpawnLandsOnTheFloorAndWalksWithW()
+    {
+        Start("Great map", Gameplay.Mode.Crab_madness);
+        var me = (Crab)Play("RedCrab");
+        GameLoop.Run(2f);
+        Assert.True(me.Grounded);
+        Vector3 from = me.transform.position;
+
+        Input.Hold(KeyCode.W);
+        GameLoop.Run(2f);
+        Input.Release(KeyCode.W);
+        Assert.True(me.Grounded && me.transform.position.y > -40.5f);
+        Assert.True(Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(me.transform.position.x, 0, me.transform.position.z)) > 5f);
     }
 
     [Fact]
