@@ -192,6 +192,24 @@ public class ModeTests : GameTest
         Assert.True(Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(me.transform.position.x, 0, me.transform.position.z)) > 5f);
     }
 
+    [Theory]
+    [InlineData("Lobster", 2.5f)]
+    [InlineData("MantisShrimp", 1.5f)]
+    [InlineData("Megalograptus", 10f)]
+    public void ABottomWalkerFromItsSpawnWalksOnTheFloorWithW(string fish, float walked)
+    {
+        Start("River map", Gameplay.Mode.Deathmatch);
+        var me = Play(fish);
+        GameLoop.Run(2f);
+        Vector3 from = me.transform.position;
+
+        Input.Hold(KeyCode.W);
+        GameLoop.Run(3f);
+        Input.Release(KeyCode.W);
+        Assert.True(me.transform.position.y > -40.5f);
+        Assert.True(Vector3.Distance(new Vector3(from.x, 0, from.z), new Vector3(me.transform.position.x, 0, me.transform.position.z)) > walked);
+    }
+
     [Fact]
     public void DrinkingRumMakesThePirateCrabDrunk()
     {
