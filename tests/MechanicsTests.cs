@@ -161,11 +161,6 @@ public class MechanicsTests : GameTest
     public void TrilobiteBuriesItselfInSandButNotOnOtherGround()
     {
         Load("River map");
-        var terrain = Object.FindObjectsOfType<TerrainUtilities>()[0];
-        terrain.gameObject.layer = 8;
-        var ground = terrain.gameObject.AddComponent<BoxCollider>();
-        ground.center = new Vector3(100, -0.45f, 100);
-        ground.size = new Vector3(200, 1, 200);
         var onSand = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 100));
         var onMud = Spawn<LivingEntity>("Trilobite", new Vector3(150, -39.9f, 100));
         GameLoop.Run(1f);
