@@ -111,8 +111,11 @@ public static class Program
         foreach (var go in UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.transform.parent == null))
             Console.WriteLine("object " + go.name);
         foreach (var creature in UnityEngine.Object.FindObjectsOfType<Assets.Code.LivingEntity>())
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "creature {0}{1}: level {2}, health {3:0.#}/{4:0.#}, at {5}",
-                creature.name, creature.IsMyPlayer ? " (player)" : string.Empty, creature.Level, creature.Health, creature.MaxHealth, creature.transform.position));
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "creature {0}{1}: level {2}, health {3:0.#}/{4:0.#}, at {5}{6}{7}{8}{9}",
+                creature.name, creature.IsMyPlayer ? " (player)" : string.Empty, creature.Level, creature.Health, creature.MaxHealth, creature.transform.position,
+                creature.Invisible ? " invisible" : string.Empty, creature.Stunned ? " stunned" : string.Empty,
+                creature.BittenInto != null ? " holding " + creature.BittenInto.name : string.Empty,
+                creature.Health < creature.MaxHealth ? " hurt" : string.Empty));
         var foods = UnityEngine.Object.FindObjectsOfType<Assets.Code.Things.Food>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<SimpleFood>());
         foreach (var kind in foods.GroupBy(f => f.GetType().Name))
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "food {0}: {1}, lowest y {2:0.0}", kind.Key, kind.Count(), kind.Min(f => f.transform.position.y)));

@@ -36,6 +36,15 @@ public class MapTests : GameTest
     }
 
     [Fact]
+    public void TheMapSpawnsASardineSchool()
+    {
+        Load("River map");
+        GameLoop.Run(4f);
+
+        Assert.Equal(6, Object.FindObjectsOfType<Sardine>().Count(s => Vector3.Distance(s.transform.position, new Vector3(100, -20, 110)) < 10));
+    }
+
+    [Fact]
     public void AFishIsLockedUntilItsAchievementIsStoredAndCostsItsPriceAndTheChoiceIsRemembered()
     {
         Resources.Load<LivingEntity>("NPCS/Carp").gameObject.AddComponent<RequiresAchievement>().Achievement = SteamStatsAndAchievements.Achievement.ACH_PIRATE_HAT;

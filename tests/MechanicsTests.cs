@@ -171,6 +171,16 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
+    public void OctopusRestingAgainstTheMapsRockTurnsInvisible()
+    {
+        Load("River map");
+        var octopus = SpawnPlayer<LivingEntity>("Octopus", new Vector3(54.4f, -39.7f, 110));
+        GameLoop.Run(2f);
+
+        Assert.True(octopus.Invisible);
+    }
+
+    [Fact]
     public void HammerheadRadarMarksWoundedCreaturesAndSpreads()
     {
         Load("River map");
