@@ -27,6 +27,10 @@ public class MusicTests : GameTest
 
         LoadingScreen.Load("River map");
         GameLoop.Run(1f);
+        // Only the pike below comes to the player: the map's other creatures are taken away.
+        Map.Instance.GetComponent<NpcGenerator>().StopAllCoroutines();
+        foreach (var other in Object.FindObjectsOfType<LivingEntity>())
+            Object.Destroy(other.gameObject);
         Input.Press(KeyCode.Escape);
         GameLoop.Run(0.1f);
         var me = Spawn("Fish", 20);
