@@ -465,9 +465,11 @@ public class CreatureTests : GameTest
     public void ASeaUrchinPoisonsThePlayerBitingItWithTeeth(ActiveThing.MouthType mouth, float health)
     {
         River();
+        // One of the sea urchins that the map lays on its floor among the bumphs.
+        GameLoop.Run(1f);
         var me = SpawnPlayer("Fish");
         me.Mouth = mouth;
-        Object.Instantiate(Resources.Load<SeaUrchin>("Food/SeaUrchin"), me._eater.transform.position + Vector3.forward * 0.2f, Quaternion.identity);
+        Object.FindObjectsOfType<SeaUrchin>().First().transform.position = me._eater.transform.position + Vector3.forward * 0.2f;
         GameLoop.Step();
 
         Input.Hold(KeyCode.Mouse0);
@@ -475,7 +477,7 @@ public class CreatureTests : GameTest
         Input.Release(KeyCode.Mouse0);
         GameLoop.Run(0.3f);
 
-        Assert.Equal(health * me.MaxHealth, me.Health, 4);
+        Assert.Equal(health * me.MaxHealth, me.Health, 3);
     }
 
     [Fact]

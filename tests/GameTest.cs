@@ -37,6 +37,7 @@ public abstract class GameTest : IDisposable
     static void ClearStatics()
     {
         Assets.Code.LivingEntity.FishAmountList.Clear();
+        Assets.Code.LivingEntity.Fishes.Clear();
         Bumph.Amount = Shrimp.Amount = Sugar.Amount = Plancton.Amount = Insect.Amount = PirateCoin.amount = Rum.amount = 0;
         Assets.Code.UI.Extensions.FishSelectButton.CurrentlySelectedLivingEntity = null;
         Assets.Code.UI.Extensions.FishSelectButton.SkinId = -1;

@@ -29,7 +29,7 @@ public class MechanicsTests : GameTest
         var ground = new GameObject("Ground");
         ground.layer = 8;
         ground.transform.position = At + new Vector3(0, -0.95f, 0);
-        ground.AddComponent<BoxCollider>().size = new Vector3(20, 1, 20);
+        ground.AddComponent<BoxCollider>().size = new Vector3(60, 1, 60);
     }
 
     static KeyCode Key(Controls.Setting action)
@@ -270,20 +270,6 @@ public class MechanicsTests : GameTest
     }
 
     [Fact]
-    public void TurtleBreathesAtTheSurface()
-    {
-        Load("River map");
-        var turtle = Spawn<Turtle>("Turtle", At);
-        GameLoop.Run(1f);
-        var air = turtle.PassiveValue;
-        turtle.transform.position = new Vector3(100, ActiveThing.WaterLevel + 0.2f, 100);
-        GameLoop.Run(0.2f);
-
-        Assert.True(air < 1f);
-        Assert.True(turtle.PassiveValue > air);
-    }
-
-    [Fact]
     public void SealOutOfAirLosesHealthUntilItBreathesAtTheSurface()
     {
         Load("River map");
@@ -319,10 +305,7 @@ public class MechanicsTests : GameTest
     public void KillzoneKillsNpcsThatEnterButSparesThePlayer()
     {
         Load("River map");
-        var zone = new GameObject("Killzone");
-        zone.transform.position = At + new Vector3(10, 0, 0);
-        zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.AddComponent<Killzone>();
+        var zone = GameObject.Find("Killzone");
         var player = SpawnPlayer<LivingEntity>("Fish", At);
         var npc = Spawn<LivingEntity>("Fish", At + new Vector3(0, 0, 3));
         GameLoop.Step();
@@ -338,12 +321,8 @@ public class MechanicsTests : GameTest
     public void KillzoneWithATeleportMovesTheNpcInsteadOfKillingIt()
     {
         Load("River map");
-        var exit = new GameObject("Exit");
-        exit.transform.position = At + new Vector3(-20, 0, 0);
-        var zone = new GameObject("Killzone");
-        zone.transform.position = At + new Vector3(10, 0, 0);
-        zone.AddComponent<BoxCollider>().isTrigger = true;
-        zone.AddComponent<Killzone>().Teleport = exit.transform;
+        var exit = GameObject.Find("TeleportExit");
+        var zone = GameObject.Find("TeleportZone");
         var npc = Spawn<LivingEntity>("Fish", At);
         GameLoop.Step();
         npc.transform.position = zone.transform.position;
@@ -357,19 +336,11 @@ public class MechanicsTests : GameTest
     public void CurrentPushesWhatFloatsInsideAlongItsAxis()
     {
         Load("River map");
-        var current = new GameObject("Flow");
-        current.transform.position = At;
-        var tube = current.AddComponent<CapsuleCollider>();
-        tube.isTrigger = true;
-        tube.radius = 3;
-        tube.height = 20;
-        tube.direction = 2;
-        var flow = current.AddComponent<Assets.Code.GameLogic.Maps.Flow>();
-        flow.p = flow.p2 = flow.p3 = new GameObject("Particles").AddComponent<ParticleSystem>();
-        var food = (ActiveThing)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/Bumph"), At, Quaternion.identity);
+        var current = GameObject.Find("Current").transform;
+        var food = (ActiveThing)Object.Instantiate(Resources.Load<Assets.Code.Things.Food>("Food/Bumph"), current.position, Quaternion.identity);
         GameLoop.Run(1f);
 
-        Assert.True(food.transform.position.z - At.z > 1f);
+        Assert.True(Vector3.Dot(food.transform.position - current.position, current.forward) > 1f);
     }
 
     [Fact]
@@ -391,17 +362,48 @@ public class MechanicsTests : GameTest
     public void SalmonMigrationSteersTheSalmonInReachAndLosesTheOnesTooFar()
     {
         Load("River map");
-        var route = new GameObject("Migration");
-        route.transform.position = At + new Vector3(0, 0, 15);
-        route.AddComponent<BezierSpline>().points = new[] { Vector3.zero, Vector3.zero, Vector3.zero, Vector3.zero };
-        route.AddComponent<NPCMigration>().Bezier = route.GetComponent<BezierSpline>();
-        var near = Spawn<LivingEntity>("Salmon", At);
-        var far = Spawn<LivingEntity>("Salmon", At - new Vector3(0, 0, 30));
-        GameLoop.Run(0.5f);
+        var migration = GameObject.Find("Migration").GetComponent<NPCMigration>();
+        var near = Spawn<LivingEntity>("Salmon", migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) + new Vector3(-15, 0, 0));
+        var far = Spawn<LivingEntity>("Salmon", migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) + new Vector3(0, 0, 45));
+        near.TargetRotation = Quaternion.LookRotation(Vector3.left);
+        GameLoop.Run(1f);
 
         Assert.False(near.IsLostFromMigration);
-        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, route.transform.position - near.Position) < 30f);
+        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) - near.Position) < 30f);
         Assert.True(far.IsLostFromMigration);
+    }
+
+    [Fact]
+    public void TheSalmonDirectionTurnsASalmonInsideItAlongTheZone()
+    {
+        Load("River map");
+        var zone = GameObject.Find("SalmonDirection").transform;
+        var salmon = SpawnPlayer<LivingEntity>("Salmon", zone.position);
+        salmon.TargetRotation = Quaternion.LookRotation(-zone.forward);
+        GameLoop.Run(3f);
+
+        Assert.True(Vector3.Angle(salmon.TargetRotation * Vector3.forward, zone.forward) < 30f);
+    }
+
+    [Fact]
+    public void TheKelpStiffensWhileTheCameraIsFarAndTheCrawlerWalksTheGroundNearTheCamera()
+    {
+        Load("River map");
+        var kelp = GameObject.Find("Kelp").GetComponent<KelpPhysics>().Rigidbodies;
+        var crawler = GameObject.Find("Crawler").transform;
+        GameLoop.Run(0.5f);
+        Assert.All(kelp, r => Assert.True(r.isKinematic));
+
+        InGameCamera.Instance.transform.position = kelp[0].position + Vector3.up * 5;
+        GameLoop.Run(1f);
+        Assert.True(kelp[0].isKinematic);
+        Assert.False(kelp[1].isKinematic || kelp[2].isKinematic);
+
+        var from = crawler.position;
+        GameLoop.Run(1f);
+        Assert.NotEqual(from, crawler.position);
+        Assert.True(Vector3.Distance(crawler.position, InGameCamera.CameraPosition) < 25f);
+        Assert.True(Physics.Raycast(crawler.position + Vector3.up, Vector3.down, 1.5f, 256));
     }
 
     [Fact]

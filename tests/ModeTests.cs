@@ -323,6 +323,39 @@ public class ModeTests : GameTest
     }
 
     [Fact]
+    public void APlayersTurtleStartsOnTheIslandWhereItBreathes()
+    {
+        Start("River map", Gameplay.Mode.Deathmatch);
+        var turtle = Play("Turtle");
+        GameLoop.Run(10f);
+
+        Assert.True(turtle.IsAboveWaterLevel);
+        Assert.Equal(turtle.MaxHealth, turtle.Health);
+    }
+
+    [Fact]
+    public void ASeaTurtleLaysItsEggsOnTheIslandButNotInTheWater()
+    {
+        Start("River map", Gameplay.Mode.Survival);
+        var turtle = (LivingEntity)Map.Instance.GetComponent<NpcGenerator>().Spawn(Resources.Load<LivingEntity>("NPCS/SeaTurtle"));
+        turtle.gameObject.AddComponent<PlayerController>();
+        turtle.Level = turtle.SurvivalSettings.GetMateLevel;
+        MyQuest.EggsInside = 1;
+        MyQuest.GatheredNutrients = true;
+        GameLoop.Run(0.5f);
+        Input.Press(KeyCode.Q);
+        GameLoop.Step();
+        Assert.Contains(Object.FindObjectsOfType<tk2dTextMesh>(), t => t.text == "You need to be on land to lay eggs.");
+        Assert.Equal(0, MyQuest.EggsLaid);
+
+        turtle.transform.position = new Vector3(110, 4, 130);
+        GameLoop.Run(1f);
+        Input.Press(KeyCode.Q);
+        GameLoop.Step();
+        Assert.Equal(1, MyQuest.EggsLaid);
+    }
+
+    [Fact]
     public void TheSafeHouseStopsBitesAndAZombieHandCatchesStunsAndPullsDown()
     {
         Start("Beta map-halloween", Gameplay.Mode.Halloween);
