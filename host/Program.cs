@@ -119,6 +119,8 @@ public static class Program
         var foods = UnityEngine.Object.FindObjectsOfType<Assets.Code.Things.Food>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<SimpleFood>());
         foreach (var kind in foods.GroupBy(f => f.GetType().Name))
             Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "food {0}: {1}, lowest y {2:0.0}", kind.Key, kind.Count(), kind.Min(f => f.transform.position.y)));
+        foreach (var thing in UnityEngine.Object.FindObjectsOfType<PirateCoin>().Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<Assets.Code.GameLogic.Things.Rum>()))
+            Console.WriteLine("thing " + thing.GetType().Name + " at " + thing.transform.position);
         if (Assets.Code.GameLogic.InGameCamera.Exists)
             Console.WriteLine("camera at " + Assets.Code.GameLogic.InGameCamera.Instance.transform.position);
         if (Assets.Code.UI.UICamera.Exists)
