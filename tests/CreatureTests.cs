@@ -385,7 +385,8 @@ public class CreatureTests : GameTest
     public void PopSpendsALevelToHatchAMinionIntoTheGroup()
     {
         River();
-        var me = SpawnPlayerWith<Pop>("Fish", 3, pop => pop.PrefabToSpawn = Resources.Load<LivingEntity>("NPCS/Fish"));
+        var me = SpawnPlayer("Jellyfish");
+        me.Level = 3;
 
         Input.Press(KeyCode.Mouse2);
         GameLoop.Step();
@@ -397,6 +398,7 @@ public class CreatureTests : GameTest
         Assert.True(me.Group.PermanentLeader);
         var minion = me.Group.LivingEntityes[1];
         Assert.Same(minion, Object.FindObjectsOfType<EggSphere>().Single().ToHatch);
+        Assert.Null(minion.GetComponent<PlayerController>());
     }
 
     // A level 25 Payara right behind the player's fish bites it once.
