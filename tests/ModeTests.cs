@@ -107,9 +107,16 @@ public class ModeTests : GameTest
     {
         Start("Alpha map", Gameplay.Mode.Crab_madness);
         var me = (GreenKingCrab)Play("GreenKingCrab");
+        var mate = Spawn<GreenCrab>("GreenCrab", me.transform.position - new Vector3(0, 0, 2));
         var evil = Spawn<EvilKingCrab>("EvilKingCrab", me.transform.position + new Vector3(0, 0, 3));
         GameLoop.Run(0.5f);
         Assert.False(evil.scepter.enabled);
+        // The king gathers the green crab into its gang: its passive grows with the gang, its active hands the lead over.
+        Assert.Contains(mate, me.Group.LivingEntityes);
+        Assert.Equal(me.Group.LivingEntityes.Count / 40f, me.PassiveValue);
+        Input.Press(KeyCode.Mouse2);
+        GameLoop.Step();
+        Assert.Same(mate, me.Group.Leader);
 
         evil.TakeDamage(evil.MaxHealth * 2, me, LivingEntity.DamageType.Normal);
         GameLoop.Run(0.2f);
