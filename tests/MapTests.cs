@@ -84,6 +84,7 @@ public class MapTests : GameTest
         var player = PlayerController.Instance.CurrentLivingEntity;
         Assert.Equal("Carp", player.name);
         Assert.True(player.IsMyPlayer);
+        Assert.NotNull(player.GetComponentInChildren<RadarScript>());
         Assert.Equal(0, PlayerCurrency.Amount);
 
         var pike = Object.FindObjectsOfType<LivingEntity>().First(e => e.name == "Pike");
