@@ -363,14 +363,15 @@ public class MechanicsTests : GameTest
     {
         Load("River map");
         var migration = GameObject.Find("Migration").GetComponent<NPCMigration>();
-        var near = Spawn<LivingEntity>("Salmon", migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) + new Vector3(-15, 0, 0));
-        var far = Spawn<LivingEntity>("Salmon", migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) + new Vector3(0, 0, 45));
+        System.Func<Vector3> point = () => migration.Bezier.GetPoint(Time.time * migration.Speed % 1f);
+        var near = Spawn<LivingEntity>("Salmon", point() + new Vector3(-15, 0, 0));
+        var far = Spawn<LivingEntity>("Salmon", point() + new Vector3(0, 0, 45));
         near.TargetRotation = Quaternion.LookRotation(Vector3.left);
         GameLoop.Run(0.75f);
 
-        // Turned from facing away to well within the quarter toward the route's point (its own roaming pulls it aside).
+        // Turned from facing away to under 75 degrees off the route's point (its own roaming pulls it aside).
         Assert.False(near.IsLostFromMigration);
-        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, migration.Bezier.GetPoint(Time.time * migration.Speed % 1f) - near.Position) < 75f);
+        Assert.True(Vector3.Angle(near.TargetRotation * Vector3.forward, point() - near.Position) < 75f);
         Assert.True(far.IsLostFromMigration);
     }
 
