@@ -166,7 +166,7 @@ namespace Assets.Code {
         protected virtual void Start() {
             transform.parent = Map.Instance.Root.transform;
             rigidbody = GetComponent<Rigidbody>();
-            _scale = transform.localScale.x;
+            _scale = 0f;
             Scale = transform.localScale.x;
 
             _maxHealth = CalculateMaxHP(_scale, HealthStat);
