@@ -30,7 +30,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                 }
                 else
                 {
-                    e.PassiveValue = Mathf.Clamp01(e.Magnitude / e.MovemSpeed * 0.2f);
+                    e.PassiveValue = Mathf.Clamp01(e.Magnitude / (e.MovemSpeed * 0.2f));
                 }
 
                 e.DamageStat = Mathf.Clamp(baseDamage * e.PassiveValue * 3f, baseDamage, 999999);
@@ -43,7 +43,7 @@ namespace Assets.Code.GameLogic.Things.Abilities.Extensions.Passives
                 }
                 else
                 {
-                    e.PassiveValue = Mathf.Clamp01(e.Magnitude / e.MovemSpeed * 0.2f);
+                    e.PassiveValue = Mathf.Clamp01(e.Magnitude / (e.MovemSpeed * 0.2f));
                 }
             };
         }
