@@ -226,7 +226,7 @@ namespace Assets.Code.GameLogic.Things.Babies
            if (Standing)
            {
                Vector3 prev = TargetRotation.eulerAngles;
-               Quaternion hitRot = Quaternion.FromToRotation(Vector3.up, hit.normal);
+               Vector3 hitRot = Quaternion.FromToRotation(Vector3.up, hit.normal).eulerAngles;
                TargetRotation = Quaternion.Euler(new Vector3(hitRot.x, (Mathf.LerpAngle(prev.y, hitRot.y, 0.5f)), hitRot.z));
 
            }
