@@ -36,6 +36,7 @@ namespace Assets.Code.GameLogic.Things.Buffs
                 ExperienceGathered = 0;
                 ExperienceRequired = 1;
                 PlayerController.Instance.CurrentLivingEntity.CanGainExperience = true;
+                PlayerController.Instance.CurrentLivingEntity.OnExperience -= OnExp;
                 
             }
         }
