@@ -130,6 +130,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
             SkinnedDecalProjector firstProjector = m_DecalProjectors[0];
             m_DecalProjectors.RemoveAt(0);
             m_DecalsMesh.RemoveProjector(firstProjector);
+            last_decals = -1;
         }
     }
 }
