@@ -69,7 +69,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
                         }
                         else
                         {
-                            thingsIn.Remove(null);
+                            thingsIn.RemoveAt(i);
                             break;
                         }
                     }
