@@ -31,7 +31,7 @@ namespace Assets.Code.GameLogic.Things.Group
 
 		public static void MergeGroups(LivingEntityGroup f1, LivingEntityGroup f2)
 		{
-			for (int i = 0; i < f2._LivingEntityes.Count; i++)
+			for (int i = f2._LivingEntityes.Count - 1; i >= 0; i--)
 			{
 				if (f2._LivingEntityes[i] != null)
 				{
