@@ -18,6 +18,7 @@ namespace Assets.Code.GameLogic.Things
             {
                 if (value != null)
                 {
+                    if (_ownerType != null) AllNests[_ownerType].Remove(this);
                     if (!AllNests.ContainsKey(value)) AllNests.Add(value, new List<Nest>());
                     AllNests[value].Add(this);
                 }
