@@ -208,6 +208,9 @@ public class MapTests : GameTest
         Assert.Equal(candy, Object.FindObjectsOfType<Sugar>().Length);
         Assert.Equal(7, Object.FindObjectsOfType<Shrimp>().Length);
         Assert.Equal(2, Object.FindObjectsOfType<Meat>().Count(m => m.name.StartsWith("Meat1")));
+        foreach (var meat in Object.FindObjectsOfType<Meat>()) Object.Destroy(meat.gameObject);
+        GameLoop.Run(3f);
+        Assert.Equal(2, Object.FindObjectsOfType<Meat>().Count(m => m.name.StartsWith("Meat1")));
         Assert.Equal(20, Object.FindObjectsOfType<FloatingFoodManager>()[0].transform.childCount - 1);
     }
 

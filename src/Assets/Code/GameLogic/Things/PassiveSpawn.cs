@@ -39,6 +39,7 @@ namespace Assets.Code.GameLogic.Things
 
         protected virtual void Update()
         {
+            _spawned.RemoveAll(f => f == null);
             if (_spawned.Count >= MaxCount)
             {
                 actualDelay = Delay;
