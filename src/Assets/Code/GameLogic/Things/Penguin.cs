@@ -226,7 +226,7 @@ namespace Assets.Code.GameLogic.Things
             {
                 Vector3 euler = TargetRotation.eulerAngles;
                 Quaternion quaternion = Quaternion.FromToRotation(Vector3.up, hit.normal);
-                TargetRotation = Quaternion.Euler(new Vector3(quaternion.x, Mathf.LerpAngle(euler.y, quaternion.y, 0.5f), quaternion.z));
+                TargetRotation = Quaternion.Euler(new Vector3(quaternion.eulerAngles.x, Mathf.LerpAngle(euler.y, quaternion.eulerAngles.y, 0.5f), quaternion.eulerAngles.z));
             }
             else
             {
