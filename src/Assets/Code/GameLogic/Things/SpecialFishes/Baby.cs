@@ -309,7 +309,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     if (Branch != null)
                     {
                         List<ActiveThing> aths = Branch.ObjectsVisible;
-                        for (int i = 0; i < aths.Count; i++)
+                        for (int i = 0; i < aths.Count && Group == null; i++)
                         {
                             Fish f = aths[i] as Fish;
                             if (f != null)
@@ -320,7 +320,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                                     {
                                         Assets.Code.GameLogic.Things.Group.LivingEntityGroup.CreateGroup(this, f);
                                     }
-                                    else
+                                    else if (f.Group.LivingEntityes.Count < 5 && !f.Group.Locked)
                                     {
                                         f.Group.AddLivingEntity(this);
                                     }
