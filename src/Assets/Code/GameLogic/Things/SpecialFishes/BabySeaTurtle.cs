@@ -196,7 +196,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                 Vector3 last = TargetRotation.eulerAngles;
                 Quaternion angleRot = Quaternion.FromToRotation(Vector3.up,  hit.normal);
                 
-                TargetRotation = Quaternion.Euler(new Vector3(angleRot.x, Mathf.LerpAngle(last.y, angleRot.y, 0.5f),angleRot.z));
+                TargetRotation = Quaternion.Euler(new Vector3(angleRot.eulerAngles.x, Mathf.LerpAngle(last.y, angleRot.eulerAngles.y, 0.5f),angleRot.eulerAngles.z));
             }
             else
             {
