@@ -91,6 +91,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                         {
                             if (this != null && TargetToEat != null && BittenInto != TargetToEat)
                                 StopHunting(TargetToEat);
+                            goingIn = false;
                             c = null;
                         });
                 }
