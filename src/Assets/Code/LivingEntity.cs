@@ -2292,7 +2292,7 @@ namespace Assets.Code {
 
 		[Command(channel = 1)]
 		private void CmdDealDamage(NetworkIdentity dealer, NetworkIdentity taker, float damage, DamageType type) {
-			if (dealer != null && taker != null) {
+			if (dealer != null && taker != null && dealer == GetComponent<NetworkIdentity>()) {
 				ActiveThing thing = taker.GetComponent<ActiveThing>();
 				thing.TakeDamage(damage, dealer.GetComponent<LivingEntity>(), type);
 
