@@ -52,6 +52,7 @@ namespace Assets.Code.Maps
             yield return new WaitForSecondsRealtime(2);
             while (true)
             {
+                yield return null;
                 while (!SpawnNPCs)
                 {
                     yield return new WaitForSecondsRealtime(2f);
