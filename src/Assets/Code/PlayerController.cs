@@ -544,7 +544,7 @@ namespace Assets.Code
 			if (CurrentLivingEntity is MarineLizardWalkable)
 			{
 				//raycast in desired camera position and only set if we hit a location which we can move to
-				if (Physics.SphereCast(transform.position + transform.up + extraHeight, 0.2f, desiredCamPos - transform.position + extraHeight + transform.up, out var hit, Vector3.Distance(desiredCamPos, transform.position + extraHeight + transform.up), 256))
+				if (Physics.SphereCast(transform.position + transform.up + extraHeight, 0.2f, desiredCamPos - (transform.position + extraHeight + transform.up), out var hit, Vector3.Distance(desiredCamPos, transform.position + extraHeight + transform.up), 256))
 				{
 					desiredCamPos = hit.point + (transform.position - hit.point).normalized * 0.02f;
 				}
@@ -1171,6 +1171,11 @@ namespace Assets.Code
 			if (CurrentLivingEntity)
 			{
 				_followTarget = CurrentLivingEntity.LastDamage;
+			}
+
+			if (VibrationCoroutine != null)
+			{
+				GamePad.SetVibration(PlayerIndex.One, 0f, 0f);
 			}
 		}
 
