@@ -17,6 +17,7 @@ namespace Assets.Code.Scripts.misc
 
         void Start()
         {
+            if (_child != null) return;
             _child = transform.GetChild(0);
             _defaultRotation = _child.localRotation;
             _defaultPosition = _child.localPosition;
@@ -25,6 +26,7 @@ namespace Assets.Code.Scripts.misc
 
         void OnEnable()
         {
+            if (_child == null) Start();
             _child.transform.parent = transform.parent;
         }
 
