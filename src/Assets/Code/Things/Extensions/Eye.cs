@@ -97,7 +97,7 @@ namespace Assets.Code.Things.Extensions
                 enabled = Settings.Graphics.Quality > 1;
                 Settings.Graphics.OnQualityChange += ReQualtiy;
                 defaultEulers = transform.localEulerAngles;
-                Main.AddEye(this);
+                if (Main != null) Main.AddEye(this);
 
                 if (Main != null)
                 {
