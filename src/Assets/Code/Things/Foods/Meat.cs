@@ -50,6 +50,11 @@ namespace Assets.Code.Things.Foods
                         NetworkServer.SpawnWithClientAuthority(f.gameObject, CustomNetworkManager.ServerToLocalClientConnection);
                     }
                 }
+
+                if (SplitsInto.Count == 0)
+                {
+                    Remove();
+                }
             }
 
 
