@@ -105,6 +105,7 @@ namespace Assets.Code.Things.SpecialFishes
                                 StopHunting(TargetToEat);
                             }
                             stopHuntingRoutine = null;
+                            goingIn = false;
                         });
                     }
                 }
