@@ -21,7 +21,7 @@ namespace Assets.Game.Code.Entities.Display
 
         private void LateUpdate()
         {
-            if (e == null || e.Dead || e._joint != null || e.Stunned) return;
+            if (e == null || e.Dead || (e._joint != null && !KeepLookingOnBite) || e.Stunned) return;
 
             if (!KeepLookingOnBite || !e._joint || !e._joint.connectedBody || e.BittenInto == null)
             {
