@@ -402,7 +402,7 @@ namespace DRAVOVIA.Adaptos
         {
             AdaptosSongPart part = song.GetNextSongPart(lastSong, lastPlayingPart, songPartPairs);
             double nextPlayTime = 2;
-            if (endTimes == null || endTimes.Length == 0)
+            if (endTimes == null || endTimes.Length == 0 || playingSong == null || playingSongPart == null)
             {
                 nextPlayTime = 2;
             }
