@@ -40,10 +40,10 @@ namespace DRAVOVIA.Adaptos
                 }
                 if (requiredPair != null)
                 {
-                    if (intro == requiredPair.toPart) { lastPlayingPart = intro; return intro; }
+                    if (intro == requiredPair.toPart) { playStatus = 0; lastPlayingPart = intro; return intro; }
                     foreach (var p in songParts)
                     {
-                        if (p == requiredPair.toPart) { lastPlayingPart = p; return p; }
+                        if (p == requiredPair.toPart) { playStatus = songParts.IndexOf(p); lastPlayingPart = p; return p; }
                     }
                 }
             }
