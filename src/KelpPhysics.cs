@@ -35,7 +35,7 @@ public class KelpPhysics : MonoBehaviour
             }
             _isKinematic = true;
             
-        }else if (dist < 50 && _isKinematic)
+        }else if (dist < Mathf.Min(50, 10+10*Settings.Graphics.Quality) && _isKinematic)
         {
             for (int i = 1; i < Rigidbodies.Count; i++)
             {

@@ -406,6 +406,13 @@ public class MechanicsTests : GameTest
         Assert.NotEqual(from, crawler.position);
         Assert.True(Vector3.Distance(crawler.position, InGameCamera.CameraPosition) < 25f);
         Assert.True(Physics.Raycast(crawler.position + Vector3.up, Vector3.down, 1.5f, 256));
+
+        // Between the distance that stiffens it and 50 m, the kelp stays stiff instead of flipping each frame.
+        InGameCamera.Instance.transform.position = kelp[0].position + Vector3.left * 45;
+        GameLoop.Run(0.5f);
+        bool stiff = kelp[1].isKinematic;
+        GameLoop.Step();
+        Assert.True(stiff && kelp[1].isKinematic);
     }
 
     [Fact]
