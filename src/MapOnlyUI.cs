@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
+[ExecuteInEditMode]
 public class MapOnlyUI : MonoBehaviour
 {
     public string Map = "River map";
