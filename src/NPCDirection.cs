@@ -34,7 +34,7 @@ public class NPCDirection : MonoBehaviour
             item.TargetRotation = Quaternion.Lerp(item.TargetRotation, dir, Time.deltaTime);
         }
 
-        if(f) set.Remove(null);
+        if(f) set.RemoveWhere(e => e == null);
     }
 
     void OnTriggerEnter(Collider other)
