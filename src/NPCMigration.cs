@@ -74,7 +74,7 @@ public class NPCMigration : MonoBehaviour
         if (tree != null) IsMigrationVisible = tree.gameObject.activeInHierarchy;
         foreach (var item in GetCollection())
         {
-            if (item.IsContolledExternaly) return;
+            if (item.IsContolledExternaly) continue;
             var distance = Vector3.Distance(item.Position, pos);
             if (distance > FollowDistance)
             {
