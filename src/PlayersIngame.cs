@@ -18,7 +18,7 @@ public class PlayersIngame : MonoBehaviour {
 	{
 		_updateTime += Time.deltaTime;
 
-		if(_updateTime > 1)
+		if(_updateTime > 1 && SteamManager.Initialized && m_NumberOfCurrentPlayers != null)
 		{
 			_updateTime = 0;
 			SteamAPICall_t hSteamAPICall = SteamUserStats.GetNumberOfCurrentPlayers();
