@@ -236,8 +236,8 @@ public class SeaTurtle : Fish
             var eulerTarget = TargetRotation.eulerAngles;
 
             Quaternion normalRotationZ = Quaternion.FromToRotation(Vector3.up, hit.normal);
-            TargetRotation = Quaternion.Euler(new Vector3(normalRotationZ.x,
-                Mathf.LerpAngle(eulerTarget.y, normalRotationZ.y, 0.5f), normalRotationZ.z));
+            TargetRotation = Quaternion.Euler(new Vector3(normalRotationZ.eulerAngles.x,
+                Mathf.LerpAngle(eulerTarget.y, normalRotationZ.eulerAngles.y, 0.5f), normalRotationZ.eulerAngles.z));
         }
         else
         {
