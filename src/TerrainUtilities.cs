@@ -105,7 +105,7 @@ public class TerrainUtilities : MonoBehaviour {
 
                 for (int n = maxIndex; n <= splatmapData.GetUpperBound(2); n++)
                 {
-                    float currentMix = splatmapData[mapX, mapZ, n];
+                    float currentMix = splatmapData[mapZ, mapX, n];
                     if (currentMix > maxMix)
                     {
                         maxMix = currentMix;
@@ -154,7 +154,7 @@ public class TerrainUtilities : MonoBehaviour {
 
                 for (int n = 0; n < cellMix.Length; n++)
                 {
-                    cellMix[n] = splatmapData[mapX, mapZ, n];
+                    cellMix[n] = splatmapData[mapZ, mapX, n];
                 }
                 return cellMix;
             case TerrainType.cubiquity:

@@ -204,7 +204,7 @@ public class MapTests : GameTest
         var bumph = Object.FindObjectsOfType<Bumph>();
         Assert.Equal(19, bumph.Length);
         Assert.All(bumph, b => Assert.InRange(b.transform.position.y, -40.1f, -39.5f));
-        Assert.Equal(sandOnly, bumph.All(b => b.transform.position.x < 100));
+        Assert.Equal(sandOnly, bumph.All(b => b.transform.position.z < 100));
         Assert.Equal(candy, Object.FindObjectsOfType<Sugar>().Length);
         Assert.Equal(7, Object.FindObjectsOfType<Shrimp>().Length);
         Assert.Equal(2, Object.FindObjectsOfType<Meat>().Count(m => m.name.StartsWith("Meat1")));

@@ -161,8 +161,8 @@ public class MechanicsTests : GameTest
     public void TrilobiteBuriesItselfInSandButNotOnOtherGround()
     {
         Load("River map");
-        var onSand = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 100));
-        var onMud = Spawn<LivingEntity>("Trilobite", new Vector3(150, -39.9f, 100));
+        var onSand = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 50));
+        var onMud = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 150));
         GameLoop.Run(1f);
 
         Assert.True(onSand.Invisible);
