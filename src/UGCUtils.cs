@@ -54,6 +54,7 @@ public class UGCUtils
 			throw ex;
 		}
 
-		bundle.Unload(true);
+		if (!bundleName.EndsWith("/scenes"))
+			bundle.Unload(true);
 	}
 }
