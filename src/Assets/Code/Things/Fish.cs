@@ -357,10 +357,10 @@ namespace Assets.Code.Things
 					var others = Branch.ObjectsVisible;
 
 
-					for (int i = 0; i < others.Count; i++)
+					for (int i = 0; i < others.Count && Group == null; i++)
 					{
 						var f = others[i] as Fish;
-						if (f != null)
+						if (f != null && f != this)
 						{
 							if (f.GetType() == GetType())
 							{
@@ -369,7 +369,7 @@ namespace Assets.Code.Things
 								{
 									LivingEntityGroup.CreateGroup(this, f);
 								}
-								else
+								else if (f.Group.LivingEntityes.Count < 5 && !f.Group.Locked)
 								{
 									f.Group.AddLivingEntity(this);
 								}
