@@ -66,7 +66,6 @@ public class MenuTests : GameTest
         }
     }
 
-    // J02
     [Fact]
     public void ThePlainStartEndsInTheFatalDialogOfTheLicenceCheck()
     {
@@ -77,7 +76,6 @@ public class MenuTests : GameTest
         Assert.Equal("You don't have rights to play this game", Object.FindObjectsOfType<Dialogue>().Single().label.text);
     }
 
-    // J04
     [Fact]
     public void ExitQuitsTheGameAndSavesTheSettings()
     {
@@ -136,7 +134,7 @@ public class MenuTests : GameTest
         Assert.False(Description.Instance.gameObject.activeSelf);
     }
 
-    // J05: the promo's link served on 127.0.0.1
+    // The promo's link served on 127.0.0.1
     sealed class Server : IDisposable
     {
         readonly HttpListener _listener = new HttpListener();
@@ -211,7 +209,6 @@ public class MenuTests : GameTest
         }
     }
 
-    // J06
     [Fact]
     public void TheLabelShowsSteamsPlayerCount()
     {
@@ -229,7 +226,6 @@ public class MenuTests : GameTest
         Assert.Equal("Error", Find<tk2dTextMesh>("PlayersOnline").text);
     }
 
-    // J07
     [Fact]
     public void AMapTileSelectsItsMapWithItsCoinsAndStartLoadsIt()
     {
@@ -279,7 +275,6 @@ public class MenuTests : GameTest
         Assert.True(ui.transform.GetChild(0).gameObject.activeSelf);
     }
 
-    // J08
     [Fact]
     public void TheRadioGroupsStoreModeAndDifficulty()
     {
@@ -311,7 +306,6 @@ public class MenuTests : GameTest
         Assert.Equal(expected, Gameplay.Instance.GameMode);
     }
 
-    // J09
     [Fact]
     public void TheLaunchGraphicsDefaultsReachThePlayerPrefsFile()
     {
@@ -366,7 +360,6 @@ public class MenuTests : GameTest
         Assert.Equal(label, handle.parent.Find("Value").GetComponent<tk2dTextMesh>().text);
     }
 
-    // J10
     [Fact]
     public void AClickedKeyButtonTakesTheNextKeyPressed()
     {
@@ -398,7 +391,6 @@ public class MenuTests : GameTest
         Assert.Equal(label, Find<ControlKeySelectButton>(button).Label.text);
     }
 
-    // J11
     [Fact]
     public void TheServerSettingsStartFromTheDefaultsAreChangedAndSaved()
     {
@@ -429,7 +421,6 @@ public class MenuTests : GameTest
         Assert.False(settings[ServerSettings.B.PowerHosting]);
     }
 
-    // J17
     [Fact]
     public void AnOkDialogShowsItsTextAndClosesOnOk()
     {
