@@ -369,7 +369,7 @@ namespace Assets.Code.Things
 								{
 									LivingEntityGroup.CreateGroup(this, f);
 								}
-								else if (f.Group.LivingEntityes.Count < 5 && !f.Group.Locked)
+								else if (f.Group.LivingEntityes.Count < LivingEntityGroup.MAX && !f.Group.Locked)
 								{
 									f.Group.AddLivingEntity(this);
 								}
@@ -780,14 +780,14 @@ namespace Assets.Code.Things
 					{
 						LivingEntityGroup.CreateGroup(this, w);
 					}
-					else if (w.Group.LivingEntityes.Count < 5 && !w.Group.Locked)
+					else if (w.Group.LivingEntityes.Count < LivingEntityGroup.MAX && !w.Group.Locked)
 					{
 						w.Group.AddLivingEntity(this);
 					}
 				}
 				else
 				{
-					if (w.Group != null && !w.Group.Locked && !Group.Locked && ((w.Group.LivingEntityes.Count + Group.LivingEntityes.Count) <= 5))
+					if (w.Group != null && !w.Group.Locked && !Group.Locked && ((w.Group.LivingEntityes.Count + Group.LivingEntityes.Count) <= LivingEntityGroup.MAX))
 					{
 						LivingEntityGroup.MergeGroups(Group, w.Group);
 					}

@@ -1,4 +1,5 @@
 using Assets.Code.GameLogic.Audio;
+using Assets.Code.GameLogic.Things.Group;
 using Assets.Code.GameLogic.Things.SpecialFishes;
 using Assets.Code.GameLogic.UI;
 using Assets.Code.GameLogic.UI.Settings;
@@ -272,14 +273,14 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     {
                         Assets.Code.GameLogic.Things.Group.LivingEntityGroup.CreateGroup(this, f);
                     }
-                    else if (f.Group.LivingEntityes.Count < 5 && !f.Group.Locked)
+                    else if (f.Group.LivingEntityes.Count < LivingEntityGroup.MAX && !f.Group.Locked)
                     {
                         f.Group.AddLivingEntity(this);
                     }
                 }
                 else
                 {
-                    if (f.Group != null && !f.Group.Locked && !Group.Locked && f.Group.LivingEntityes.Count + ((Group == null) ? 0 : Group.LivingEntityes.Count) <= 5)
+                    if (f.Group != null && !f.Group.Locked && !Group.Locked && f.Group.LivingEntityes.Count + ((Group == null) ? 0 : Group.LivingEntityes.Count) <= LivingEntityGroup.MAX)
                     {
                         Assets.Code.GameLogic.Things.Group.LivingEntityGroup.MergeGroups(Group, f.Group);
                     }
@@ -320,7 +321,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                                     {
                                         Assets.Code.GameLogic.Things.Group.LivingEntityGroup.CreateGroup(this, f);
                                     }
-                                    else if (f.Group.LivingEntityes.Count < 5 && !f.Group.Locked)
+                                    else if (f.Group.LivingEntityes.Count < LivingEntityGroup.MAX && !f.Group.Locked)
                                     {
                                         f.Group.AddLivingEntity(this);
                                     }

@@ -100,13 +100,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 if (jellyfish.Group == null)
                     LivingEntityGroup.CreateGroup(this, jellyfish);
-                else if (jellyfish.Group.LivingEntityes.Count < 5)
+                else if (jellyfish.Group.LivingEntityes.Count < LivingEntityGroup.MAX)
                     jellyfish.Group.AddLivingEntity(this);
             }
             else
             {
                 if (jellyfish.Group == null ||
-                    jellyfish.Group.LivingEntityes.Count + Group.LivingEntityes.Count > 5)
+                    jellyfish.Group.LivingEntityes.Count + Group.LivingEntityes.Count > LivingEntityGroup.MAX)
                     return;
                 LivingEntityGroup.MergeGroups(Group, jellyfish.Group);
             }
