@@ -39,9 +39,9 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             Vector3 eulerAngles = this.TargetRotation.eulerAngles;
             eulerAngles.z = 0.0f;
             this.TargetRotation = Quaternion.Lerp(this.TargetRotation, Quaternion.Euler(eulerAngles), Time.deltaTime);
-            float num1 = Quaternion.Angle(this.TargetRotation, this.transform.rotation);
-            if ((double) num1 > 150.0)
-                this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, this.transform.rotation, num1 - 150f);
+            float angleToTarget = Quaternion.Angle(this.TargetRotation, this.transform.rotation);
+            if (angleToTarget > 150f)
+                this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, this.transform.rotation, angleToTarget - 150f);
             this.RandomTime -= Time.deltaTime;
             if (this.Standing && this.IsAboveWaterLevel)
             {
@@ -55,45 +55,45 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     else
                         this.Animation.CrossFade("Stand-Walk", 0.3f, PlayMode.StopSameLayer);
                 }
-                else if ((double) this.RandomTime < 0.0)
+                else if (this.RandomTime < 0f)
                 {
                     this.Animation.CrossFade("Stand-Idle" + (this.PassiveValue > 0.899999976158142 ? "Heated" : string.Empty), UnityEngine.Random.Range(0.3f, 0.9f), PlayMode.StopSameLayer);
                     if (UnityEngine.Random.Range(0, 100) > 98)
                     {
-                        int num2 = UnityEngine.Random.Range(0, 3);
+                        int idleVariant = UnityEngine.Random.Range(0, 3);
                         this.RandomTime = UnityEngine.Random.Range(2f, 4f) * UnityEngine.Random.Range(0.7f, 1.3f);
-                        if (num2 == 2)
+                        if (idleVariant == 2)
                             this.RandomTime *= 0.2f;
-                        this.Animation.CrossFade("Stand-R" + (object) num2, UnityEngine.Random.Range(0.3f, 0.9f), PlayMode.StopSameLayer);
+                        this.Animation.CrossFade("Stand-R" + idleVariant, UnityEngine.Random.Range(0.3f, 0.9f), PlayMode.StopSameLayer);
                     }
                 }
                 Vector3 point = this.hit.point;
                 Vector3 normal = this.hit.normal;
-                float num3 = 0.25f + Mathf.Abs(Mathf.Cos((float) (((double) this.Animation["Stand-Walk"].time / (double) this.Animation["Stand-Walk"].length + 0.785398185253143) * 3.14159274101257 * 2.0)));
-                float num4 = num3 * (this.IsSprinting ? 1f + 1f * this.Energy : 1f);
+                float stepPhase = 0.25f + Mathf.Abs(Mathf.Cos((float) (((double) this.Animation["Stand-Walk"].time / (double) this.Animation["Stand-Walk"].length + 0.785398185253143) * 3.14159274101257 * 2.0)));
+                float stepSpeed = stepPhase * (this.IsSprinting ? 1f + 1f * this.Energy : 1f);
                 if (this.IsSwimming)
                 {
                     if (Physics.Raycast(this.transform.position + Vector3.up * this.Scale + (float)(this.IsSwimming ? 1 : 0) * (this.transform.rotation * this.GoVector * 0.2f), Vector3.down, out this._helpHit, 2f * this.Scale, 256))
                     {
                         point = this._helpHit.point;
                         normal = this._helpHit.normal;
-                        this.transform.position = Vector3.MoveTowards(this.transform.position, point + Vector3.up * 0.2f, Time.deltaTime * 1.3f * num4);
+                        this.transform.position = Vector3.MoveTowards(this.transform.position, point + Vector3.up * 0.2f, Time.deltaTime * 1.3f * stepSpeed);
                         this.Animation["Stand-Walk"].speed = this.GoVector.z * (this.IsSprinting ? 1f + 1f * this.Energy : 1f) / this.Scale * 2f;
                     }
                     else
-                        this.transform.position = Vector3.MoveTowards(this.transform.position, point + Vector3.up * 0.2f + this.Forward * 0.2f, Time.deltaTime * (this.IsSprinting ? 4 : 2) * num4);
+                        this.transform.position = Vector3.MoveTowards(this.transform.position, point + Vector3.up * 0.2f + this.Forward * 0.2f, Time.deltaTime * (this.IsSprinting ? 4 : 2) * stepSpeed);
                     if (this.IsSprinting)
                         this.Energy -= Time.deltaTime / 5f;
                     this.transform.rotation = Quaternion.RotateTowards(this.transform.rotation, this.TargetRotation, Time.deltaTime * 45f);
                 }
 
                 this.Animation.transform.localPosition = Vector3.Lerp(this.Animation.transform.localPosition,
-                    this.transform.InverseTransformPoint(point), Time.deltaTime * 8f * num4);
+                    this.transform.InverseTransformPoint(point), Time.deltaTime * 8f * stepSpeed);
                 var q1 = Quaternion.AngleAxis(this.transform.eulerAngles.y, normal);
                 var q2 = Quaternion.FromToRotation(Vector3.up, normal);
                 var quaternion = q1 * q2;
                 this.Animation.transform.rotation = Quaternion.Lerp(this.Animation.transform.rotation,
-                    quaternion * Quaternion.Euler(0.0f, 0.0f, 0.0f), Time.deltaTime * 8f * num4);
+                    quaternion * Quaternion.Euler(0.0f, 0.0f, 0.0f), Time.deltaTime * 8f * stepSpeed);
             }
             else
             {
@@ -131,7 +131,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     {
                         var q3 = Quaternion.LookRotation(Vector3.Cross(this.transform.right, normal));
                         this.standAngle = Quaternion.Angle(this.TargetRotation, q3);
-                        if (this.IsMyPlayer && (double) this.standAngle > 20.0)
+                        if (this.IsMyPlayer && this.standAngle > 20f)
                             return;
                         this.TargetRotation = Quaternion.RotateTowards(this.TargetRotation, q3,
                             Time.deltaTime * 30f);
@@ -196,11 +196,11 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             this.Standing = false;
             if ((double) this.breathing.Oxygen > 0.300000011920929 && Physics.Raycast(
                 this.transform.position + Vector3.up * 0.2f * this.Scale, Vector3.down, out this.hit,
-                1f * this.Scale, 256) && ((double) Vector3.Angle(Vector3.up, this.hit.normal) < 35.0 ||
+                1f * this.Scale, 256) && (Vector3.Angle(Vector3.up, this.hit.normal) < 35f ||
                                           !this.IsAboveWaterLevel))
                 this.Standing = true;
             if (this.Standing && (double) this.hit.distance > 0.5 * (double) this.Scale &&
-                (double) this.standAngle < 20.0)
+                this.standAngle < 20f)
                 this.rigidbody.AddForce(this.hit.normal * -1f, ForceMode.VelocityChange);
             if (standing != this.Standing)
             {
