@@ -94,7 +94,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
 
             Vector3 position = worldPoint;
             Quaternion projectorRotation = ProjectorRotationUtility.ProjectorRotation(direction, Up);
-            Mesh mesheeee = l_SkinnedMeshRenderer.sharedMesh;
+            Mesh sharedMesh = l_SkinnedMeshRenderer.sharedMesh;
 
             if (m_DecalsInstance == null || m_DecalsInstance.uvRectangles == null) return;
 
@@ -112,7 +112,7 @@ namespace Assets.Code.GameLogic.Things.Extensions
 
                 Matrix4x4 mesh2WorldMatrix = l_SkinnedMeshRenderer.transform.worldToLocalMatrix;
                 Matrix4x4 world2MeshMatrix = l_SkinnedMeshRenderer.transform.localToWorldMatrix;
-                m_DecalsMesh.Add(mesheeee, l_SkinnedMeshRenderer.bones, l_SkinnedMeshRenderer.quality, mesh2WorldMatrix, world2MeshMatrix);
+                m_DecalsMesh.Add(sharedMesh, l_SkinnedMeshRenderer.bones, l_SkinnedMeshRenderer.quality, mesh2WorldMatrix, world2MeshMatrix);
 
                 m_DecalsMeshCutter.CutDecalsPlanes(m_DecalsMesh);
                 m_DecalsMesh.OffsetActiveProjectorVertices();

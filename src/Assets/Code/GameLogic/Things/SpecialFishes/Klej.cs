@@ -44,13 +44,13 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
                     goingIn = true;
                     TargetRotation = Quaternion.LookRotation(differenceVector, Vector3.up);
                     if (c == null)
-                        c = RunOnUnity.RunDelayed(1f, (System.Action) (() =>
+                        c = RunOnUnity.RunDelayed(1f, () =>
                           {
                               if (this != null && TargetToEat != null && BittenInto != TargetToEat)
                                   StopHunting(TargetToEat);
                               goingIn = false;
                               c = null;
-                          }));
+                          });
                 }
 
                 if (goingIn)
@@ -89,7 +89,7 @@ namespace Assets.Code.GameLogic.Things.SpecialFishes
             {
                 if (distance < 2.5 * (double) Scale)
                 {
-                    if ((double) Energy > 0.699999988079071)
+                    if (Energy > 0.7f)
                         IsSprinting = true;
                     if (distance < 1.5 * (double) Scale && (currentAngle < (double) attackangle * 2 || this.Chance(10f)))
                     {
