@@ -161,8 +161,8 @@ public class MechanicsTests : GameTest
     public void TrilobiteBuriesItselfInSandButNotOnOtherGround()
     {
         Load("River map");
-        var onSand = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 100));
-        var onMud = Spawn<LivingEntity>("Trilobite", new Vector3(150, -39.9f, 100));
+        var onSand = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 50));
+        var onMud = Spawn<LivingEntity>("Trilobite", new Vector3(50, -39.9f, 150));
         GameLoop.Run(1f);
 
         Assert.True(onSand.Invisible);
@@ -406,6 +406,13 @@ public class MechanicsTests : GameTest
         Assert.NotEqual(from, crawler.position);
         Assert.True(Vector3.Distance(crawler.position, InGameCamera.CameraPosition) < 25f);
         Assert.True(Physics.Raycast(crawler.position + Vector3.up, Vector3.down, 1.5f, 256));
+
+        // Between the distance that stiffens it and 50 m, the kelp stays stiff instead of flipping each frame.
+        InGameCamera.Instance.transform.position = kelp[0].position + Vector3.left * 45;
+        GameLoop.Run(0.5f);
+        bool stiff = kelp[1].isKinematic;
+        GameLoop.Step();
+        Assert.True(stiff && kelp[1].isKinematic);
     }
 
     [Fact]
