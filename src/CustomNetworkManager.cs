@@ -183,7 +183,7 @@ public class CustomNetworkManager : NATTraversal.NetworkManager
         StartMatchMaker();
 
         Debug.Log("starting new server: max players" + size);
-        StartHostAll(name + "#" + map + "#" + mode + "#" + password + "#", size, true, password, 0, 0, 0);
+        StartHostAll(name + "#" + map + "#" + mode + "#", size, true, password, 0, 0, 0);
 
         NetworkServer.RegisterHandler(PlayerLogin.OPCODE, msg =>
         {

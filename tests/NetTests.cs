@@ -103,6 +103,38 @@ public class NetTests : GameTest
         Assert.Contains("Disconnected from server.", Dialogs);
     }
 
+    // A protected match shows its lock but not its password; the matchmaker refuses a wrong password and lets the right one in.
+    [Fact]
+    public void APasswordProtectedMatchKeepsItsPasswordToTheMatchmaker()
+    {
+        Load("MainMenu");
+        NetworkManager.singleton.networkPort = 0;
+        Click("MultiplayerButton");
+        Click("CreateServerButton");
+        GameLoop.Run(0.5f);
+        Click("Password");
+        Input.Type("salmon");
+        GameLoop.Step();
+        Click("CreateButton");
+        GameLoop.Run(2f);
+        Dialogue.ShowServerList();
+        GameLoop.Run(0.5f);
+        var item = All<ServerSelectItem>().Single(i => i.gameObject.activeSelf);
+        Assert.DoesNotContain("salmon", item.MatchInfo.name);
+        Assert.True(item.PasswordSprite.gameObject.activeSelf);
+        foreach (var password in new[] { "trout", "salmon" })
+        {
+            Click(item.name);
+            Click("JoinButton");
+            Input.Type(password);
+            GameLoop.Step();
+            Input.Press(KeyCode.Return);
+            GameLoop.Run(1f);
+        }
+        Assert.Contains("Wrong password", Dialogs);
+        Assert.Equal(2, CustomNetworkManager.Instance.Players.Count);
+    }
+
     [Fact]
     public void SavedSpawnRulesResetTheEcosystemAndReachTheSpawner()
     {

@@ -62,19 +62,18 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
 
             foreach (MatchInfoSnapshot match in matches)
             {
-                // The host names its match "name#map#mode#password#".
+                // The host names its match "name#map#mode#"; the matchmaker keeps the password and checks it on joining.
                 string[] parts = match.name.Split('#');
                 ServerSelectItem item = ((GameObject)Instantiate(Example.gameObject)).GetComponent<ServerSelectItem>();
                 item.transform.parent = Example.transform.parent;
                 item.transform.localPosition = Example.transform.localPosition - Vector3.up * ItemHeight * _items.Count;
                 item.List = this;
                 item.MatchInfo = match;
-                item.Password = parts.Length > 3 ? parts[3] : string.Empty;
                 item.NAME.text = parts[0];
                 item.MAP.text = parts.Length > 1 ? parts[1] : "-";
                 item.PLAYERS.text = match.currentSize + "/" + match.maxSize;
                 item.PING.text = "-";
-                item.PasswordSprite.gameObject.SetActive(item.Password.Length > 0);
+                item.PasswordSprite.gameObject.SetActive(match.isPrivate);
                 item.gameObject.SetActive(true);
                 _items.Add(item);
             }
@@ -87,7 +86,7 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
             {
                 return;
             }
-            if (Selected.Password.Length == 0)
+            if (!Selected.MatchInfo.isPrivate)
             {
                 JoinSelected(string.Empty);
             }
@@ -103,15 +102,18 @@ namespace Assets.Code.GameLogic.UI.Dialogues.ServerSelect
             {
                 return;
             }
-            if (password != Selected.Password)
-            {
-                Dialogue.ShowOk("Wrong password.");
-                return;
-            }
             CustomNetworkManager manager = CustomNetworkManager.Instance;
             manager.Map = Selected.MAP.text;
-            Dialogue.ShowWait("Joining " + Selected.NAME.text + "...");
-            manager.MatchMaker.JoinMatch(Selected.MatchInfo.networkId, password, string.Empty, string.Empty, 0, 0, manager.OnMatchJoined);
+            Dialogue wait = Dialogue.ShowWait("Joining " + Selected.NAME.text + "...");
+            manager.MatchMaker.JoinMatch(Selected.MatchInfo.networkId, password, string.Empty, string.Empty, 0, 0, (success, extendedInfo, matchInfo) =>
+            {
+                if (!success)
+                {
+                    Destroy(wait.gameObject);
+                    Dialogue.ShowOk(extendedInfo);
+                }
+                manager.OnMatchJoined(success, extendedInfo, matchInfo);
+            });
         }
     }
 }
