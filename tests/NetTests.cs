@@ -42,8 +42,8 @@ public class NetTests : GameTest
 
     static string[] Dialogs => All<Dialogue>().Select(d => d.label.text).ToArray();
 
-    // The main menu's multiplayer panel creates a server on the default map through the create dialog.
-    static void Host()
+    // The main menu's multiplayer panel creates a server on the default map through the create dialog, with the password if one is given.
+    static void Host(string password = null)
     {
         Load("MainMenu");
         // Any free port: the tests of other checkouts on this machine may be hosting at the same time.
@@ -51,6 +51,12 @@ public class NetTests : GameTest
         Click("MultiplayerButton");
         Click("CreateServerButton");
         GameLoop.Run(0.5f);
+        if (password != null)
+        {
+            Click("Password");
+            Input.Type(password);
+            GameLoop.Step();
+        }
         Click("CreateButton");
         GameLoop.Run(2f);
     }
@@ -107,16 +113,7 @@ public class NetTests : GameTest
     [Fact]
     public void APasswordProtectedMatchKeepsItsPasswordToTheMatchmaker()
     {
-        Load("MainMenu");
-        NetworkManager.singleton.networkPort = 0;
-        Click("MultiplayerButton");
-        Click("CreateServerButton");
-        GameLoop.Run(0.5f);
-        Click("Password");
-        Input.Type("salmon");
-        GameLoop.Step();
-        Click("CreateButton");
-        GameLoop.Run(2f);
+        Host("salmon");
         Dialogue.ShowServerList();
         GameLoop.Run(0.5f);
         var item = All<ServerSelectItem>().Single(i => i.gameObject.activeSelf);
